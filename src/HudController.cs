@@ -217,13 +217,12 @@ public class HudController : MonoBehaviour
 		// The new set's labels are then refilled with the same values.
 		int numAmmo = 0;
 		if (_numAmmo != null) {
-			// Convert.ToInt32 throws if the label holds non-numeric text, for example the "∞"
-			// shown for counts above 5000.
-			numAmmo = Convert.ToInt32 (_numAmmo.text);	
+			// The "∞" shown for counts above 5000 reads back as a count above 5000.
+			numAmmo = int.TryParse (_numAmmo.text, out numAmmo) ? numAmmo : 5001;	
 		}
 		int numFlares = 0;
 		if (_numFlares != null) {
-			numFlares = Convert.ToInt32 (_numFlares.text);	
+			numFlares = int.TryParse (_numFlares.text, out numFlares) ? numFlares : 5001;	
 		}
 
 		// Small buttons use the tablet layouts with wider touch padding (15 versus 10).

@@ -50,6 +50,11 @@ public class LoadData : MonoBehaviour
         mCampaigns = new SceneContainer[numCampaigns]; 
     }
 
+    void Start()
+    {
+        if (inst == this) Load();
+    }
+
     // Use this for initialization
     public void Load()
     {
@@ -240,9 +245,8 @@ public class LoadData : MonoBehaviour
     {
         DateTime pacificTime;
         pacificTime = PhysicsUtils.GetPacificTime();
-        // Compares day of month only, so the same day number in a different month also counts as
-        // the same day.
-        if (pacificTime.Day == mSceneLoadTime.Day)
+        // Compares the whole date, so the same day number in another month is another day.
+        if (pacificTime.Date == mSceneLoadTime.Date)
             return true;
         return false;
     }

@@ -785,6 +785,9 @@ public class MoveTank : MonoBehaviour {
             if (gameObject.tag == "Friendly") {
                 mHudController.IncrNumKilledFriendlies();
             }
+            else if (gameObject.tag == "Enemy" && !mWreckCreated) {
+                mHudController.AddScore(Utils.EnemyScore(gameObject.name));
+            }
             if (gameObject.name.StartsWith("Enemy_Scud")) {
                 mHudController.StopScudCountdown(gameObject);
             }

@@ -180,7 +180,7 @@ public class OldMissionsController : MonoBehaviour
     {
         _ProgressCircle.SetActive(true);
         // Polls every half second until a scene is reported. There is no timeout.
-        while (Utils.GetScene() == null)
+        while (PrevMissionManager.inst.GetPrevMission() == null)
             yield return new WaitForSeconds(0.5f);
 
         _ProgressCircle.SetActive(false);

@@ -117,6 +117,7 @@ public class OptionsControl : MonoBehaviour
             pos.z = mCameraMaxZ;
             Camera.main.transform.position = pos;
         }
+        Camera.main.transform.position = pos;
         // This is the inverse of SetZoom. For example, z = -137.5 gives a slider value of 0.5.
         _ZoomControl.value = (pos.z - mCameraMinZ) / (mCameraMaxZ - mCameraMinZ);
 

@@ -342,7 +342,7 @@ public class SceneHelper : MonoBehaviour {
             SceneLoader.inst.GetWeaponSelected() == SceneLoader.WeaponMode.BOMB ) {
             mTargetToBlink = _bombTarget;
         } else
-        if( SceneLoader.inst.GetWeaponSelected() == SceneLoader.WeaponMode.GUN ) {
+        if( SceneLoader.inst.GetWeaponSelected() == SceneLoader.WeaponMode.CANON ) {
             mTargetToBlink = _bulletTarget;
         } else
         if( SceneLoader.inst.GetWeaponSelected() == SceneLoader.WeaponMode.GROCKET ||

@@ -1263,8 +1263,8 @@ public class SceneLoader : MonoBehaviour {
                 mSceneHelper.AddFriendly(go);
                 mHudController.IncrNumInitialFriendies();
             }
-            mNumBlinking--;
         }
+        mNumBlinking--;
     }
     void CreateEnemyAt(string Type, string prefab, float force, string loc, string rot, float stopAt)
     {

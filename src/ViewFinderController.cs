@@ -47,12 +47,33 @@ public class ViewFinderController : MonoBehaviour {
   }
 
   public void StartRecording(){
-   }
+    mIsVideoRecording = true;
+    mIsVideoRecordingAvailable = false;
+    _videoRecText.text = "STOP";
+    foreach (GameObject go in _PlayButtons) {
+      go.SetActive (false);
+    }
+    StartCoroutine (BlinkRecordLight ());
+    StartCoroutine (UpdateTimer ());
+  }
 
   void ThumbnailCapture(){
+    mThumbnailTexture = new Texture2D (Screen.width, Screen.height, TextureFormat.RGB24, false);
+    mThumbnailTexture.ReadPixels (new Rect (0, 0, Screen.width, Screen.height), 0, 0);
+    mThumbnailTexture.Apply ();
   }
 
   public void StopRecording(){
+    // Stops the blink and the timer; the timer keeps the recorded length.
+    StopAllCoroutines ();
+    mIsVideoRecording = false;
+    _RecordLight.SetActive (false);
+    _videoRecText.text = "REC";
+    ThumbnailCapture ();
+    mIsVideoRecordingAvailable = true;
+    foreach (GameObject go in _PlayButtons) {
+      go.SetActive (true);
+    }
   }
 
   public Texture2D GetThumbnail(){
