@@ -17,14 +17,17 @@ static class GameScene
     }
 
     // The aircraft's clips (AnimatedComponent's Animator, state by "flight_mode"): the start
-    // cutscene ends by handing the controls over, a roll by taking them back.
+    // cutscene ends by handing the controls over, a roll by giving them back; the end-of-world
+    // reversal and the stall (which FlightModeManager can start) end with their own events.
     public static readonly AnimationClipEvents.Clip[] AircraftClips =
     {
         new AnimationClipEvents.Clip(0, "Base Layer.normal_flight", 0, null),
         new AnimationClipEvents.Clip(1, "Base Layer.cutscene_mission_start_1", 3, "resetFlightMode"),
         new AnimationClipEvents.Clip(3, "Base Layer.cutscene_mission_end_1", 0, null),
         new AnimationClipEvents.Clip(4, "Base Layer.roll", 1, "resetFlightMode"),
+        new AnimationClipEvents.Clip(6, "Base Layer.cutscene_eow_reversal", 2, "resetFlightAtEOW"),
         new AnimationClipEvents.Clip(8, "Base Layer.cutscene_mission_end_1", 0, null),
+        new AnimationClipEvents.Clip(9, "Base Layer.stall", 3, "resetFlightStall"),
     };
 
     // The Scud launcher's one clip, played once LaunchScud enables its Animator: the missile is
@@ -37,18 +40,19 @@ static class GameScene
 
     static void BuildScene()
     {
-        // The ground, tagged and layered as the scripts test it (world.md).
+        // The ground: flat at y = 0 over x -2000..2000 around the base at x -1615, tagged and layered
+        // as the scripts test it.
         GameObject ground = Build.Go("Terrain");
         ground.tag = "dirt";
         ground.layer = Prefabs.GroundLayer;
-        ground.transform.position = new Vector3(0, 0, -500);
+        ground.transform.position = new Vector3(-2000, 0, -500);
         Terrain terrain = ground.AddComponent<Terrain>();
         terrain.terrainData = new TerrainData();
-        terrain.terrainData.size = new Vector3(3000, 600, 1000);
+        terrain.terrainData.size = new Vector3(4000, 600, 1000);
 
         GameObject cam = Build.Go("Main Camera");
         cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(450, 60, -150);
+        cam.transform.position = new Vector3(-1450, 60, -150);
         cam.AddComponent<Camera>().fieldOfView = 60;
         cam.AddComponent<FollowObject>();
         cam.AddComponent<GlobalFog>().enabled = false;
@@ -109,8 +113,7 @@ static class GameScene
         return clip;
     }
 
-    // A text nothing touches through: touches on it steer (raycastTarget off, as on the HUD's
-    // readouts).
+    // A readout: touches pass through it (raycastTarget off), so a touch there still steers.
     static Text Label(string name, GameObject parent, float x, float y, string text = "", float w = 300, float h = 40)
     {
         Text t = Build.Ui(name, parent, x, y, w, h).AddComponent<Text>();
@@ -119,6 +122,7 @@ static class GameScene
         return t;
     }
 
+    // A picture touches pass through.
     static Image Picture(string name, GameObject parent, float x, float y, float w, float h)
     {
         Image image = Build.Image(name, parent, x, y, w, h);
@@ -318,8 +322,9 @@ static class GameScene
         GameObject prev1 = Build.Button("PrevMissionsButton", next, sl.PrevMissionsScene, null, 1160, 620).gameObject;
         GameObject play1 = Build.Button("VideoReplay", next, vf.ReplayVideo, null, 960, 720).gameObject;
 
-        // The score, with a mission won.
-        GameObject scorePanel = Panel("ScorePanel", canvas, 330, 400);
+        // The score, with a mission won: hidden with the next panel.
+        GameObject scorePanel = Panel("ScorePanel", next, 330, 400);
+        scorePanel.SetActive(false);
         score._ScoreText = Label("TotalScore", scorePanel, 960, 480, "", 400);
         score._BonusText = Label("Bonus", scorePanel, 960, 330, "", 600, 220);
         score._Stars = new Image[3];

@@ -132,7 +132,9 @@ public static class Host
     {
         while (e is TargetInvocationException && e.InnerException != null)
             e = e.InnerException;
-        return Summary(e.ToString());
+        // A fault in the game or a builder with its place; a bad command or name with its message.
+        string trace = e.ToString();
+        return Regex.IsMatch(trace, @"/src/|/example/(?!Host)") ? Summary(trace) : e.GetType().Name + ": " + e.Message;
     }
 
     static string Summary(string trace)
@@ -168,6 +170,12 @@ public static class Host
             sb.Append("error: ").Append(Summary(e.StartsWith("Error: ") ? e.Substring(7) : e)).Append('\n');
     }
 
+    static readonly Dictionary<string, string> Usage = new Dictionary<string, string> {
+        { "open", "SCENE" }, { "frames", "N" }, { "wait", "SECONDS" }, { "click", "NAME" }, { "type", "NAME TEXT" },
+        { "set", "NAME VALUE" }, { "key", "KEY" }, { "touch", "X Y began|moved|ended" }, { "axis", "NAME VALUE" },
+        { "event", "NAME" }, { "app", "pause|resume" }
+    };
+
     // Carries out one command; returns an error text, or null. A click, an edit or an animation
     // event happens during the next frame's Update, as the engine's event system and animator do
     // it; input is set before the frame.
@@ -178,6 +186,9 @@ public static class Host
         string value = a.Length > 1 ? rest.Substring(name.Length).Trim() : "";
         GameObject go = verb == "click" ? Find(rest) : Find(name);
         int loads = sLoads;
+        string usage;
+        if (Usage.TryGetValue(verb, out usage) && a.Length < usage.Split(' ').Length)
+            return "usage: " + verb + " " + usage;
         switch (verb)
         {
             case "open":
@@ -200,7 +211,7 @@ public static class Host
                 else if (go.GetComponent<Selectable>() == null)
                     return rest + " is not a button";
                 else if (!Touchable(go))
-                    return rest + " takes no touches now";
+                    return rest + " is not interactable now";
                 else
                     HostEvents.Pending = () => StandIn.Click(go);
                 break;
@@ -210,7 +221,7 @@ public static class Host
                 if (f == null)
                     return "no input field " + name;
                 if (!Touchable(go))
-                    return name + " takes no touches now";
+                    return name + " is not interactable now";
                 // Typed, then the edit ends.
                 HostEvents.Pending = () => { f.text = value; f.onEndEdit.Invoke(value); };
                 break;
@@ -219,7 +230,7 @@ public static class Host
                 if (go == null)
                     return "nothing active is named " + name;
                 if (go.GetComponent<Selectable>() != null && !Touchable(go))
-                    return name + " takes no touches now";
+                    return name + " is not interactable now";
                 if (go.GetComponent<Slider>() != null)
                     HostEvents.Pending = () => go.GetComponent<Slider>().value = float.Parse(value, Inv);
                 else if (go.GetComponent<Toggle>() != null)
@@ -247,7 +258,7 @@ public static class Host
                 break;
             case "app":
                 if (rest != "pause" && rest != "resume")
-                    return "app pause|resume";
+                    return "usage: app pause|resume";
                 StandIn.ApplicationPause(rest == "pause");
                 break;
             default:

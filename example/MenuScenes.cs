@@ -141,6 +141,7 @@ static class MenuScenes
         GameObject opts = Build.Go("Options");
         Build.Add<AudioSource>(opts);
         OptionsControl oc = Build.Add<OptionsControl>(opts);
+        oc.MusicGamePlay = Resources.Load<AudioClip>("audio/music-gameplay");
 
         GameObject c = Canvas();
         oc._VolumeControl = Build.Slider("VolumeControl", c);
@@ -250,6 +251,8 @@ static class MenuScenes
         {
             int item = i - 1;
             GameObject slot = Panel("Upgrade" + i, shop);
+            // The panel holds five slots; those past the store's products stay hidden.
+            slot.SetActive(item < InAppPurchaser.IAP_Items.Length);
             Build.Text("UpgradePrice", slot);
             Build.Button("UpgradeButton", slot, () => uc.BuyNonConsumable(item), UpgradeController.BuyStr);
         }

@@ -2,7 +2,6 @@
 // the six aircraft and their wrecks, the base, the ground units and their wrecks, and the weapons,
 // explosions and smoke they use (kept as prefabs of their own under "weapons/" and "effects/").
 // Not part of the game.
-using System;
 using UnityEngine;
 
 static class Prefabs
@@ -57,7 +56,7 @@ static class Prefabs
         {
             string s = size;
             StandIn.RegisterPrefab("weapons/weapon bulletObject " + s,
-                () => Projectile("weapon bulletObject " + s, "bullet", 0.5f, false, 0, "effects/Detonator-Bullet"));
+                () => Projectile("weapon bulletObject " + s, "bullet", 0.5f, true, 0, "effects/Detonator-Bullet"));
         }
         StandIn.RegisterPrefab("weapons/Weapon_bomb_1000", Bomb);
         StandIn.RegisterPrefab("weapons/weapon Hydra Rocket",
@@ -67,16 +66,16 @@ static class Prefabs
         StandIn.RegisterPrefab("effects/Detonator-Bomb-1000", () => Effect("Detonator-Bomb-1000", 12));
         StandIn.RegisterPrefab("effects/Detonator-Hydra", () => Effect("Detonator-Hydra", 6));
 
-        // The units' weapons. Guns' rounds fly straight (MoveTank aims them along the line to the
-        // target); the tank rounds and the mortar fly their arc.
+        // The units' weapons. Gun rounds fall as they fly, so a miss ends on the ground; the tank
+        // rounds fly straight at their target, the mortar its arc.
         StandIn.RegisterPrefab("weapons/weapon Enemy MG Bullet",
-            () => Projectile("weapon Enemy MG Bullet", "smallbullet", 0.3f, false, 0, "effects/Detonator-Bullet"));
+            () => Projectile("weapon Enemy MG Bullet", "smallbullet", 0.3f, true, 0, "effects/Detonator-Bullet"));
         StandIn.RegisterPrefab("weapons/weapon Enemy AA Shell",
-            () => Projectile("weapon Enemy AA Shell", "bullet", 0.5f, false, 0, "effects/Detonator-Bullet"));
+            () => Projectile("weapon Enemy AA Shell", "bullet", 0.5f, true, 0, "effects/Detonator-Bullet"));
         StandIn.RegisterPrefab("weapons/weapon Enemy Tank Round", () => Round("weapon Enemy Tank Round", "tankround"));
         StandIn.RegisterPrefab("weapons/weapon Friendly Tank Round", () => Round("weapon Friendly Tank Round", "Untagged"));
         StandIn.RegisterPrefab("weapons/weapon Friendly 50c Bullet",
-            () => Projectile("weapon Friendly 50c Bullet", "Untagged", 0.3f, false, 0, "effects/Detonator-Bullet"));
+            () => Projectile("weapon Friendly 50c Bullet", "Untagged", 0.3f, true, 0, "effects/Detonator-Bullet"));
         StandIn.RegisterPrefab("weapons/weapon Enemy Mortar", Mortar);
         StandIn.RegisterPrefab("weapons/weapon Enemy SAM", () => Missile("weapon Enemy SAM"));
         StandIn.RegisterPrefab("weapons/weapon Scud", ScudMissile);
@@ -135,7 +134,6 @@ static class Prefabs
         FlyJet jet = go.AddComponent<FlyJet>();
         jet.MinVelocity = minVelocity;
         jet.MaxVelocity = maxVelocity;
-        jet.CurrVelocity = minVelocity;
         jet.planeArmour = armour;
         jet.StealthFactor = stealth;
         jet.bulletObject = Asset("weapons/weapon bulletObject " + round).GetComponent<Rigidbody>();
@@ -155,7 +153,8 @@ static class Prefabs
         Child("LOD", model).AddComponent<LODSwitcher>();
         Child("TrailObject1", model, -2, 0, 4).AddComponent<TrailRenderer>();
         Child("TrailObject2", model, -2, 0, -4).AddComponent<TrailRenderer>();
-        Child("flame1", model, -7, 0, 0).AddComponent<TrailRenderer>();
+        Child("flame1", model, -5, 0, 1).AddComponent<TrailRenderer>();
+        Child("flame2", model, -5, 0, -1).AddComponent<TrailRenderer>();
         Child("SmokePuff", go).AddComponent<ParticleSystem>();
         Child("FluffySmokeTrail", go, -7, 0, 0).AddComponent<ParticleSystem>();
         Child("GroundDust", go).AddComponent<ParticleSystem>();
@@ -193,8 +192,9 @@ static class Prefabs
 
     // --- the base ---
 
-    // BaseController places the base itself. Its flag, the ten fire effects and a body the
-    // enemies and their shells hit.
+    // BaseController places the base itself (x -1615). Its flag, the ten fire effects and a body
+    // the enemies and their shells hit, wide enough to reach past the world's left edge (x -1600)
+    // where MoveTank removes the units that get there.
     static GameObject TheBase()
     {
         GameObject go = Build.Go("TheBase");
@@ -271,14 +271,14 @@ static class Prefabs
     {
         StandIn.RegisterPrefab(path, () =>
         {
-            MoveTank mt = Gun(path, 2, missile, range, reloadTime, !scud, false, new Vector3(0, 8, 1));
+            MoveTank mt = Gun(path, 2, missile, range, reloadTime, !scud, false, new Vector3(0, 10, 1));
             mt.DoLaunchMissile = true;
             Child("BarrelLoc", mt.gameObject, 0, 5, 0);
             if (scud)
             {
                 mt.autoFire = false;
                 mt.DoLimitRounds = true;
-                mt.maxRounds = 2;       // the first call only starts the wind-up
+                mt.maxRounds = 1;
                 mt.threatLevel = 3;
                 mt.gameObject.AddComponent<Animator>().enabled = false;
                 mt.gameObject.AddComponent<LaunchScud>();
@@ -322,7 +322,7 @@ static class Prefabs
         return go;
     }
 
-    // A tank round: flies its arc nose first.
+    // A tank round: flies nose first.
     static GameObject Round(string name, string tag)
     {
         GameObject go = Projectile(name, tag, 0.5f, false, 0, "effects/Detonator-Bullet");
@@ -361,7 +361,7 @@ static class Prefabs
     static GameObject ScudMissile()
     {
         GameObject go = Build.Go("weapon Scud");
-        Box(go, Vector3.zero, new Vector3(3, 12, 3));
+        Box(go, Vector3.zero, new Vector3(2, 6, 2));
         Body(go, 1, false);
         go.AddComponent<FlyBallisticMissile>();
         Child("PointLight", go).AddComponent<Light>();

@@ -238,7 +238,7 @@ public class BaseController : MonoBehaviour
 		{
 			mHealth += 100;	// friendlies healing the base
 		}
-		else if (col.gameObject.name.StartsWith ("friendly_Humvee") && mHealth < 1000) 
+		else if (col.gameObject.name.StartsWith ("Friendly_Humvee") && mHealth < 1000) 
 		{
 			mHealth += 50;	// friendlies healing the base
 		}

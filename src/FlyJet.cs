@@ -150,7 +150,7 @@ public class FlyJet : MonoBehaviour
                 Debug.LogError("HUD not available on the aircraft");
             }
         }
-        mFlightModeManager = GameObject.FindObjectOfType<FlightModeManager>();
+        mFlightModeManager = GetComponentInChildren<FlightModeManager>();
         if (mFlightModeManager == null)
         {
             Debug.LogError("Flight Mode Manager not available on the aircraft");

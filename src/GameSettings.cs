@@ -36,7 +36,10 @@ public static class GameSettings
         return PlayerPrefs.GetInt(PurchasedPrefix + id, 0) == 1;
     }
 
-    public static void SetProductPurchased(string id)
+    /// <summary>
+    /// Only InAppPurchaser calls this, when the store confirms a purchase.
+    /// </summary>
+    internal static void SetProductPurchased(string id)
     {
         PlayerPrefs.SetInt(PurchasedPrefix + id, 1);
         PlayerPrefs.Save();

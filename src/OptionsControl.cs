@@ -169,14 +169,14 @@ public class OptionsControl : MonoBehaviour
     public void SetJoystickSensitivity()
     {
         // One slider serves both modes. The value is saved under the joystick key when joystick is
-        // on, and under the tilt key otherwise.
+        // on, and under the tilt key when tilt is on.
         float val = _JoystickControl.value;
         if (IsJoystickOn())
         {
             PlayerPrefs.SetFloat(OPTS_JOYSTICK_SENSITIVITY, val);
             HudController.SetJoystickSensitivity(val);
         }
-        else
+        else if (IsTiltOn())
         {
             MouseController.SetTiltSensitivity(val);
             PlayerPrefs.SetFloat(OPTS_TILT_SENSITIVITY, val);

@@ -868,6 +868,7 @@ public class SceneLoader : MonoBehaviour {
     {
         int score = mHudController.GetScore();
         int topScore = PlayerPrefs.GetInt(Utils.freePlayTopScore, 0);
+        _freePlayPoints.text = score.ToString();
         // A tie does not replace the top score.
         if (score > topScore)
         {
@@ -921,6 +922,7 @@ public class SceneLoader : MonoBehaviour {
 
     public void StartOver()
     {
+        _follow.gameObject.GetComponent<Camera>().enabled = true;
         unPauseTime = Time.time;
         DimAllButtons(false);
         // Clears the pause as ResumeScene does, then rebuilds the run.

@@ -53,12 +53,6 @@ namespace UnityEngine
         static string sClicked;
         static string sClickNext;
 
-        public static Color color { get; set; } = Color.white;
-        public static Color backgroundColor { get; set; } = Color.white;
-        public static Color contentColor { get; set; } = Color.white;
-        public static bool enabled { get; set; } = true;
-        public static int depth { get; set; }
-
         internal static void Reset()
         {
             sClicked = null;

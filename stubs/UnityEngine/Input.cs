@@ -21,10 +21,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -35,9 +32,6 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public Quaternion attitude { get { return mAttitude; } }
         public Vector3 rotationRate { get { return Vector3.zero; } }
-        public Vector3 gravity { get { return mAttitude * new Vector3(0, 0, -1); } }
-        public Vector3 userAcceleration { get { return Vector3.zero; } }
-        public float updateInterval { get; set; } = 0.0167f;
     }
 
     public static class Input
@@ -124,10 +118,7 @@ namespace UnityEngine
             t.deltaPosition = sTouching && phase != TouchPhase.Began ? position - t.position : Vector2.zero;
             t.fingerId = 0;
             t.position = position;
-            t.rawPosition = position;
             t.phase = phase;
-            t.tapCount = 1;
-            t.deltaTime = Time.deltaTime;
             sTouch = t;
             sTouching = true;
             if (simulateMouseWithTouches)

@@ -8,30 +8,6 @@ namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
 
-    public struct LayerMask
-    {
-        static readonly string[] sNames = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-
-        public int value { get; set; }
-
-        public static implicit operator int(LayerMask m) { return m.value; }
-        public static implicit operator LayerMask(int i) { LayerMask m = new LayerMask(); m.value = i; return m; }
-
-        public static int NameToLayer(string layerName) { return Array.IndexOf(sNames, layerName); }
-        public static string LayerToName(int layer) { return layer >= 0 && layer < sNames.Length ? sNames[layer] : ""; }
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames)
-            {
-                int l = NameToLayer(n);
-                if (l >= 0)
-                    mask |= 1 << l;
-            }
-            return mask;
-        }
-    }
-
     public struct RaycastHit
     {
         public Vector3 point { get; set; }

@@ -48,10 +48,6 @@ namespace UnityEngine.Purchasing
     public class ProductMetadata
     {
         public string localizedPriceString { get { return "$0.99"; } }
-        public decimal localizedPrice { get { return 0.99m; } }
-        public string isoCurrencyCode { get { return "USD"; } }
-        public string localizedTitle { get; internal set; }
-        public string localizedDescription { get { return ""; } }
     }
 
     public class Product
@@ -60,15 +56,12 @@ namespace UnityEngine.Purchasing
         {
             this.definition = definition;
             metadata = new ProductMetadata();
-            metadata.localizedTitle = definition.id;
         }
 
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get { return true; } }
         public bool hasReceipt { get; internal set; }
-        public string receipt { get { return hasReceipt ? "stand-in-receipt:" + definition.id : null; } }
-        public string transactionID { get; internal set; }
     }
 
     public class ProductCollection
@@ -150,7 +143,6 @@ namespace UnityEngine.Purchasing
             if (p == null)
                 throw new ArgumentException("No product " + productId + " was added to the store.");
             p.hasReceipt = true;
-            p.transactionID = "stand-in-" + productId;
             sCurrent.mListener.ProcessPurchase(new PurchaseEventArgs(p));
         }
     }

@@ -710,7 +710,7 @@ namespace UnityEngine
     {
         static readonly MethodInfo sMemberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        internal static Object Clone(Object original, Transform parent, bool placed, Vector3 position, Quaternion rotation)
+        internal static Object Clone(Object original, bool placed, Vector3 position, Quaternion rotation)
         {
             if (original == null)
                 throw new ArgumentException("The Object you want to instantiate is null.");
