@@ -1113,6 +1113,7 @@ public class SceneLoader : MonoBehaviour {
         LoadAircraft();
         _follow.Init();
         StopCameraTracking(false);
+        mNumBlinking = 0;
         LoadEnemies();
         // Everything stays dimmed until StartGameCountdown runs half a second later.
         DimAllButtons(true);
@@ -1161,7 +1162,6 @@ public class SceneLoader : MonoBehaviour {
 
         mIsKeyDown = false;
 
-        mNumBlinking = 0;
         if (GameSettings.IsProductPurchased(InAppPurchaser.IAP_Targeting) ||
             GameSettings.GetPromoTargetingOn())
         {

@@ -47,6 +47,7 @@ public class ViewFinderController : MonoBehaviour {
   }
 
   public void StartRecording(){
+    StopAllCoroutines ();
     mIsVideoRecording = true;
     mIsVideoRecordingAvailable = false;
     _videoRecText.text = "STOP";

@@ -7,6 +7,7 @@
 //       Assert.Equal("DAILY_SERVER", run.Text("MissionTitle"));
 //       run.WwwRoot = null;                      // offline from the next download on
 //       run.Restart();                           // Host.Start() again: PlayerPrefs and files kept
+//       run.Bomb("Enemy_UAZ3(Clone)");           // in a mission: that unit bombed, as by the aircraft
 //   }
 //
 // Names are object names, or the end of a path ("Upgrade1/UpgradePrice"), as the host's commands
@@ -125,6 +126,17 @@ public sealed class GameRun : IDisposable
                 texts.Add(t.text);
         }
         return texts;
+    }
+
+    // A unit destroyed on cue through the game's own path: a bomb set down on the named active
+    // unit goes off against it on the next physics step, as one the aircraft dropped would.
+    public void Bomb(string name)
+    {
+        GameObject unit = Find(name);
+        Assert.True(unit != null, "nothing active is named " + name);
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("weapons/Weapon_bomb_1000"),
+            unit.transform.position + Vector3.up * 2, Quaternion.identity);
+        Run("frames 2");
     }
 
     // A copy of the content server without one file (a path under stubs/server).
