@@ -54,7 +54,8 @@ public static class Host
         UnityEngine.Object.DontDestroyOnLoad(host);
         HostEvents.Pending = null;
         StandIn.OpenScene("MainScene");
-        StandIn.Frames(1);
+        // A few frames, so the start's downloads have answered on the first screen.
+        StandIn.Frames(3);
     }
 
     // Scenes loaded so far.
@@ -426,6 +427,22 @@ public static class Host
             foreach (string g in a.gui)
                 sb.Append("gui: ").Append(OneLine(g)).Append('\n');
         }
+        Records(b, a, sb);
+    }
+
+    // What the start itself asked for (ads, analytics, notifications...), printed with the first
+    // screen.
+    public static string Started()
+    {
+        StringBuilder sb = new StringBuilder();
+        Records(new Snapshot(), Take(), sb);
+        return sb.ToString();
+    }
+
+    // The records made between two snapshots: opened links, quit, ads, analytics, rate box,
+    // notifications.
+    static void Records(Snapshot b, Snapshot a, StringBuilder sb)
+    {
         for (int i = b.urls; i < a.urls; i++)
             sb.Append("url opened: ").Append(StandIn.OpenedUrls[i]).Append('\n');
         if (a.quit && !b.quit)

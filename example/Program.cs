@@ -14,6 +14,7 @@ static class Program
         bool echo = args.Length > 0 || Console.IsInputRedirected;
         Host.Start();
         Console.Write(Host.Show());
+        Console.Write(Host.Started());
         while (!StandIn.QuitCalled)
         {
             if (!echo)

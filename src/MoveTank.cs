@@ -782,7 +782,8 @@ public class MoveTank : MonoBehaviour {
             if (hudUpdated) {
                 mHudController.DecrMissileWarning(target);
             }
-            if (gameObject.tag == "Friendly") {
+            // Counted once, as the wreck is, when this runs twice before the destroy takes effect.
+            if (gameObject.tag == "Friendly" && !mWreckCreated) {
                 mHudController.IncrNumKilledFriendlies();
             }
             else if (gameObject.tag == "Enemy" && !mWreckCreated) {
