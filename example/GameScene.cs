@@ -50,10 +50,7 @@ static class GameScene
         terrain.terrainData = new TerrainData();
         terrain.terrainData.size = new Vector3(4000, 600, 1000);
 
-        GameObject cam = Build.Go("Main Camera");
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(-1450, 60, -150);
-        cam.AddComponent<Camera>().fieldOfView = 60;
+        GameObject cam = MenuScenes.MainCamera(new Vector3(-1450, 60, -150)).gameObject;
         cam.AddComponent<FollowObject>();
         cam.AddComponent<GlobalFog>().enabled = false;
 

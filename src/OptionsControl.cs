@@ -110,12 +110,10 @@ public class OptionsControl : MonoBehaviour
         if (pos.z < mCameraMinZ)
         {
             pos.z = mCameraMinZ;
-            Camera.main.transform.position = pos;
         }
         if (pos.z > mCameraMaxZ)
         {
             pos.z = mCameraMaxZ;
-            Camera.main.transform.position = pos;
         }
         Camera.main.transform.position = pos;
         // This is the inverse of SetZoom. For example, z = -137.5 gives a slider value of 0.5.
