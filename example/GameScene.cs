@@ -1,7 +1,8 @@
 // The start: builder of the game scene "Scene" that SceneLoader plays a mission in (what the
 // editor's scene holds): the ground, the camera, the lights, the scene's managers, and the canvas
-// with the HUD, its four button layouts and the end-of-mission panels. Also the stand-ins for the
-// animation clips whose events the scripts wait for. Not part of the game.
+// with the HUD, its four button layouts, the end-of-mission panels and the options under the pause
+// panel. Also the stand-ins for the animation clips whose events the scripts wait for. Not part of
+// the game.
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -344,6 +345,10 @@ static class GameScene
         Build.Button("ResumeButton", resume, sl.ResumeScene, null, 960, 640);
         Build.Button("StartOverButton", resume, sl.StartOver, null, 960, 540);
         Build.Button("HomeButton", resume, sl.LoadHomeScene, null, 960, 440);
+        // The options, as on the Settings screen, opened and closed from the pause panel.
+        GameObject options = MenuScenes.Panel("OptionsPanel", resume, false);
+        MenuScenes.Options(options);
+        Build.Button("OptionsButton", resume, () => options.SetActive(!options.activeSelf), null, 960, 340);
 
         // Free play over: the score against the top score.
         GameObject freePlay = Panel("FreePlayPanel", canvas, 540, 500);

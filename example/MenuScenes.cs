@@ -138,12 +138,20 @@ static class MenuScenes
     static void BuildSettings()
     {
         MainCamera(new Vector3(0, 60, -150));
+        GameObject c = Canvas();
+        Options(c);
+        Build.Button("BackButton", c, () => Go("MainScene"));
+    }
+
+    // The options object with its music, and its controls under c, each wired to its handler; the
+    // game scene holds the same under its pause panel.
+    public static void Options(GameObject c)
+    {
         GameObject opts = Build.Go("Options");
         Build.Add<AudioSource>(opts);
         OptionsControl oc = Build.Add<OptionsControl>(opts);
         oc.MusicGamePlay = Resources.Load<AudioClip>("audio/music-gameplay");
 
-        GameObject c = Canvas();
         oc._VolumeControl = Build.Slider("VolumeControl", c);
         oc._VolumeControl.onValueChanged.AddListener(v => oc.SetVolumne());
         oc._MusicVolume = Build.Slider("MusicVolume", c);
@@ -175,8 +183,6 @@ static class MenuScenes
         oc._ButtonSmall = Member("ButtonSmall", sizes);
         oc._ButtonLarge = Member("ButtonLarge", sizes);
         oc._ButtonSmall.onValueChanged.AddListener(v => oc.SetButtonSmall());
-
-        Build.Button("BackButton", c, () => Go("MainScene"));
     }
 
     // A panel whose toggles are one on at a time.

@@ -115,12 +115,12 @@ public class FlightModeManager : MonoBehaviour {
 
 	void resetFlightMode() {
         // flight_mode 1 means the mission-start cutscene just finished, so the countdown stops and
-        // recording starts only then.
+        // recording starts only then, when auto-record is on.
         if (mAnim.GetInteger(mFlightModeHash) == 1)
         {
             if (HudController.inst != null)
                 HudController.inst.StopGameCountDown();
-            if (ViewFinderController.inst != null)
+            if (ViewFinderController.inst != null && OptionsControl.IsAutoVideoOn())
                 ViewFinderController.inst.StartRecording();
         }
 		mAnim.SetInteger(mFlightModeHash, 0);

@@ -65,8 +65,8 @@ public class OptionsControl : MonoBehaviour
             _AutoVideo.isOn = false;
         }
 
-        // Only one input toggle is switched on. Joystick wins over dpad, touch is the fallback,
-        // and tilt is never selected here.
+        // Only one input toggle is switched on. Joystick wins over dpad, then tilt, and touch is
+        // the fallback.
         if (IsJoystickOn() == true)
         {
             _JoystickOn.isOn = true;
@@ -74,6 +74,10 @@ public class OptionsControl : MonoBehaviour
         else if (IsDpadOn())
         {
             _DpadOn.isOn = true;
+        }
+        else if (IsTiltOn())
+        {
+            _TiltOn.isOn = true;
         }
         else
         {

@@ -51,6 +51,7 @@ namespace UnityEngine
             GUI.Reset();
             Physics.Reset();
             RenderSettings.Reset();
+            AudioListener.volume = 1f;
             Resources.ClearCache();
             PlayerPrefs.Forget();
             Screen.Set(1920, 1080);

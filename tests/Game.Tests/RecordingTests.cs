@@ -13,10 +13,12 @@ public class RecordingTests
         {
             Random.InitState(1);
             run.AddPlayer("Ann");
+            run.Run("click SettingsButton", "set AutoVideo true", "click BackButton");
             run.Run("click DailyMissionButton", "click PlayButton");
             Assert.Equal("REC", run.Text("RecText"));
 
-            // The start cutscene over: recording, the light blinking, the timer running.
+            // The start cutscene over, with auto-record on: recording, the light blinking, the timer
+            // running.
             run.Run("wait 5");
             Assert.Equal("STOP", run.Text("RecText"));
             HashSet<bool> light = new HashSet<bool>();

@@ -1,5 +1,7 @@
-// Issue 9: the settings screen keeps every option and reads it back.
+// Issues 9 and 15: the settings screen keeps every option and reads it back, and the mission
+// obeys them.
 using System.Linq;
+using CnControls;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -52,6 +54,22 @@ public class SettingsTests
             AudioSource music = run.Get<AudioSource>("Options");
             Assert.True(music.loop);
             Assert.True(music.isPlaying);
+
+            // The mission after a restart takes them all, the joystick's sensitivity too; the
+            // pause panel's options switch to the D-pad.
+            run.Run("set JoystickOn true", "set JoystickControl 0.3", "click BackButton");
+            run.Restart();
+            run.AddPlayer("Ann");
+            run.Run("click DailyMissionButton", "click PlayButton", "wait 5");
+            Assert.Equal(-175f, Camera.main.transform.position.z, 2);
+            Assert.Equal(0.6f, AudioListener.volume, 3);
+            Assert.True(run.Get<AudioSource>("Options").isPlaying);
+            Assert.Equal(0.3f, run.Get<SensitiveJoystick>("Joystick").SensitivityCurve.Evaluate(1), 3);
+            Assert.Equal("STOP", run.Text("RecText"));
+            Assert.NotEqual("00:00:00", run.Text("Timer"));
+            run.Run("click PauseButton", "click OptionsButton", "set DpadOn true", "click OptionsButton", "click ResumeButton");
+            Assert.True(run.IsShown("Dpad"));
+            Assert.False(run.IsShown("Joystick"));
         }
     }
 
@@ -93,6 +111,19 @@ public class SettingsTests
             // Tilt's value outlives the D-pad's turn.
             run.Run("set TiltOn true");
             Assert.Equal(0.2f, run.Get<Slider>("JoystickControl").value, 3);
+
+            // Tilt stays tilt after a restart, and steers the mission; its camera at the zoom
+            // chosen, and no recording without auto-record.
+            run.Run("set ZoomControl 1", "click BackButton");
+            run.Restart();
+            run.AddPlayer("Ann");
+            run.Run("click SettingsButton");
+            Assert.Equal("TiltOn", ModeOn(run));
+            run.Run("click BackButton", "click DailyMissionButton", "click PlayButton", "wait 5");
+            Assert.StartsWith("tilt", run.Text("FPS"));
+            Assert.Equal(-100f, Camera.main.transform.position.z, 2);
+            Assert.Equal("REC", run.Text("RecText"));
+            Assert.Equal("00:00:00", run.Text("Timer"));
         }
     }
 }
