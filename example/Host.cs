@@ -204,8 +204,8 @@ public static class Host
             case "click":
                 if (go == null)
                 {
-                    // A GUI button of an OnGUI pass, by its label.
-                    if (FindWithMethod("OnGUI") == null)
+                    // A GUI button of the last OnGUI pass, by its label.
+                    if (!StandIn.GuiButtons.Contains(rest))
                         return "nothing active is named " + rest;
                     StandIn.ClickGuiButton(rest);
                 }
@@ -494,6 +494,11 @@ public static class Host
             sb.Append(": ").Append(v);
         if (go.GetComponent<Button>() != null)
             sb.Append(go.GetComponent<Button>().interactable ? " [button]" : " [button, off]");
+        Image image = go.GetComponent<Image>();
+        if (image != null && image.sprite != null)
+            sb.Append(" [sprite ").Append(image.sprite.name).Append(']');
+        if (image != null && image.color != Color.white)
+            sb.Append(" [").Append(image.color).Append(']');
         Camera cam = go.GetComponent<Camera>();
         if (cam != null)
         {

@@ -213,7 +213,7 @@ static class Prefabs
     // --- ground units ---
 
     // A unit stands on the ground at its origin; MoveTank drives it along -x (by the force the
-    // mission gives) and needs a body. Its explosion on death; its wreck comes from
+    // mission gives, with no stop line unless the mission sets one) and needs a body. Its explosion on death; its wreck comes from
     // Utils.GetWreckPrefab.
     static MoveTank Unit(string path, int armour)
     {
@@ -226,6 +226,7 @@ static class Prefabs
         Body(go, 1000, false);
         MoveTank mt = go.AddComponent<MoveTank>();
         mt.Armour = armour;
+        mt.stopAt = 10000;
         mt.autoFire = false;
         mt.Detonator = Asset("effects/Detonator-Vehicle");
         return mt;

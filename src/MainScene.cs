@@ -149,6 +149,21 @@ public class MainScene : MonoBehaviour {
     LeaderboardPanel.SetActive (false);
   }
 
+  /// <summary>
+  /// Leaves name-entry mode: hides the input, shows the label and mission buttons again.
+  /// </summary>
+  void LeavePlayerName() {
+    PlayerInputField.gameObject.SetActive (false);
+    PlayerLabel.enabled = true;
+    // Rotating the arrow 90 degrees reverses the zero rotation set in GetPlayerName.
+    PlayerArrow.transform.rotation = Quaternion.Euler (new Vector3 (0, 0, 90));
+
+    DailyMissionButton.SetActive (true);
+    OldMissionsButton.SetActive (true);
+    TutorialButton.SetActive (true);
+    LeaderboardPanel.SetActive (true);
+  }
+
   void PlayerDropdownHandler(Dropdown target) {
     int val = target.value;
 
@@ -157,6 +172,7 @@ public class MainScene : MonoBehaviour {
       GetPlayerName ();
     } else {
       DailyPlayerManager.inst.SetPlayerName (target.options [val].text);
+      LeavePlayerName ();
     }
   }
 
@@ -166,17 +182,8 @@ public class MainScene : MonoBehaviour {
     if (name == null || name.Equals (string.Empty) || name.Length < 2)
       return;
 
-    PlayerInputField.gameObject.SetActive (false);
-    PlayerLabel.enabled = true;
-    // Rotating the arrow 90 degrees reverses the zero rotation set in GetPlayerName.
-    PlayerArrow.transform.rotation = Quaternion.Euler (new Vector3 (0, 0, 90));
-
     DailyPlayerManager.inst.SetPlayerName (name);
-
-    DailyMissionButton.SetActive (true);
-    OldMissionsButton.SetActive (true);
-    TutorialButton.SetActive (true);
-    LeaderboardPanel.SetActive (true);
+    LeavePlayerName ();
 
     // Refreshing afterwards makes the new name appear and get selected in the dropdown.
     UpdatePlayerDropdown ();

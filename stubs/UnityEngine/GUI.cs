@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's immediate-mode GUI (GUI, GUILayout, GUIStyle, GUIContent, Event):
-// nothing is drawn. Label/Box texts of each OnGUI pass are kept in StandIn.GuiTexts, and a button
-// returns true once on the pass after the host clicked its label (StandIn.ClickGuiButton).
+// nothing is drawn. Label/Box texts and button labels of each OnGUI pass are kept in
+// StandIn.GuiTexts and StandIn.GuiButtons, and a button returns true once on the pass after the host
+// clicked its label (StandIn.ClickGuiButton).
 using System;
 
 namespace UnityEngine
@@ -64,6 +65,7 @@ namespace UnityEngine
         internal static void BeginPass()
         {
             StandIn.GuiTexts.Clear();
+            StandIn.GuiButtons.Clear();
             sClicked = sClickNext;
             sClickNext = null;
             Event e = new Event();
@@ -85,6 +87,7 @@ namespace UnityEngine
 
         internal static bool Pressed(string label)
         {
+            StandIn.GuiButtons.Add(label);
             if (label == null || sClicked != label)
                 return false;
             sClicked = null;

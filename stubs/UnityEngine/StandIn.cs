@@ -58,6 +58,7 @@ namespace UnityEngine
             Event.current = null;
             Purchasing.StandInStore.sCurrent = null;
             GuiTexts.Clear();
+            GuiButtons.Clear();
             OpenedUrls.Clear();
             QuitCalled = false;
         }
@@ -133,6 +134,7 @@ namespace UnityEngine
 
         public static List<GameObject> AllGameObjects() { return new List<GameObject>(World.SceneObjects()); }
         public static List<string> GuiTexts = new List<string>();
+        public static List<string> GuiButtons = new List<string>();
         public static List<string> OpenedUrls = new List<string>();
         public static bool QuitCalled;
 

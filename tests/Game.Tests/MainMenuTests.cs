@@ -30,14 +30,16 @@ public class MainMenuTests
             Assert.All(MissionButtons, b => Assert.True(run.IsShown(b)));
             Assert.Equal("Ann", run.Text("PlayerLabel"));
 
-            // Entry 0 adds another; picking Ann makes her current again.
+            // Entry 0 adds another; picking Ann from there makes her current again, the menu back.
             run.Run("set PlayerDropdown 0");
             Assert.True(run.IsShown("PlayerInputField"));
             run.AddPlayer("Bob");
             Assert.Equal(new[] { DailyPlayerManager.NewPlayerStr, "Ann", "Bob" }, Players(run));
             Assert.Equal("Bob", run.Text("PlayerLabel"));
-            run.Run("set PlayerDropdown 1");
+            run.Run("set PlayerDropdown 0", "set PlayerDropdown 1");
             Assert.Equal("Ann", DailyPlayerManager.inst.GetPlayerName());
+            Assert.False(run.IsShown("PlayerInputField"));
+            Assert.All(MissionButtons, b => Assert.True(run.IsShown(b)));
 
             run.Restart();
             Assert.Equal(new[] { DailyPlayerManager.NewPlayerStr, "Ann", "Bob" }, Players(run));

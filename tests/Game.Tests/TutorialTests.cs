@@ -60,7 +60,7 @@ public class TutorialTests
     }
 
     [Fact]
-    public void FreePlay_ShowsInfiniteCountsThroughTheHudRefresh_AndTheEndPanelAgainstTheTopScore()
+    public void FreePlay_ShowsInfiniteCountsThroughTheHudRefresh_UnitsDriveOn_AndTheEndPanelAgainstTheTopScore()
     {
         using (GameRun run = new GameRun(online: false))
         {
@@ -77,8 +77,14 @@ public class TutorialTests
                 run.Run("click PauseButton", "click ResumeButton", "wait 1");
             }
 
+            // The units drive on toward the base.
+            Transform unit = run.Find("Enemies").transform.GetChild(0);
+            float x = unit.position.x;
+            run.Run("wait 1");
+            Assert.True(unit.position.x < x - 3);
+
             // A kill, then into the ground: a new top score.
-            run.Bomb(run.Find("Enemies").transform.GetChild(0).name);
+            run.Bomb(unit.name);
             string points = run.Text("Score").TrimStart('0');
             Assert.NotEqual("", points);
             run.Run("touch 1000 100 began", "wait 4", "touch 1000 100 ended", "wait 8");
