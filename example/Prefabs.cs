@@ -213,8 +213,8 @@ static class Prefabs
     // --- ground units ---
 
     // A unit stands on the ground at its origin; MoveTank drives it along -x (by the force the
-    // mission gives, with no stop line unless the mission sets one) and needs a body. Its explosion on death; its wreck comes from
-    // Utils.GetWreckPrefab.
+    // mission gives, with no stop line unless the mission sets one) and needs a body. Its
+    // explosion on death; its wreck comes from Utils.GetWreckPrefab.
     static MoveTank Unit(string path, int armour)
     {
         string name = path.Substring(path.IndexOf('/') + 1);
