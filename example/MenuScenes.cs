@@ -96,7 +96,7 @@ static class MenuScenes
         foreach (string type in types)
         {
             string t = type, level = type == "FreePlay" ? type : "Tutorial" + type;
-            Button b = Build.Button(level, tutorials, () => { tc.LoadTutorial(t); ms.LoadScene(level); });
+            Button b = Build.Button(level, tutorials, () => tc.LoadTutorial(t));
             b.interactable = !MadLevelProfile.IsLocked(level);
         }
 

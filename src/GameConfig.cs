@@ -18,9 +18,9 @@ public class GameConfig {
                                   // game from Google Play
   public int PromoTargetingTime;
 
-  public static Ticker CreateFromJSON (string jsonString)
+  public static GameConfig CreateFromJSON (string jsonString)
   {
-    return JsonUtility.FromJson<Ticker> (jsonString);
+    return JsonUtility.FromJson<GameConfig> (jsonString);
   }
 
 }

@@ -92,7 +92,7 @@ public class MainScene : MonoBehaviour {
     if(state) return;
     // Runs only on resume (state false), reloading scene data after the app returns from
     // background.
-    LoadData.inst.LoadScene();
+    if(LoadData.inst != null) LoadData.inst.LoadScene();
   }
   
   void UpdateDebugMsg() {
@@ -247,7 +247,8 @@ public class MainScene : MonoBehaviour {
   }
   
   /// <summary>
-  /// Known tutorial types only set MissionSelected; any other string changes scene instead.
+  /// Known tutorial types set MissionSelected and open that level; any other string opens
+  /// MissionInfo.
   /// </summary>
   public static void LoadTutorial(string type) {
     if(type == "Flight") {
@@ -264,6 +265,8 @@ public class MainScene : MonoBehaviour {
       MissionSelected = CurrentLevel.FREE_PLAY;
     } else {
       SimpleSceneFader.ChangeSceneWithFade("MissionInfo");
+      return;
     }
+    SimpleSceneFader.ChangeSceneWithFade(type == "FreePlay" ? type : "Tutorial" + type);
   }
 }

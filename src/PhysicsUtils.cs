@@ -60,7 +60,8 @@ public class PhysicsUtils
     public static float GetBombVelocityToHitTarget(Vector3 start, Vector3 end, Vector3 currVel)
     {
         float height = (start.y - end.y);
-        float initialVelocity = currVel.y;
+        // Downward speed, as the height is measured downward.
+        float initialVelocity = -currVel.y;
         // Distance = Velocity * t + .5f * gravity * t * t
         float gravity = Physics.gravity.magnitude;
 

@@ -133,7 +133,7 @@ public class PrevMissionManager : MonoBehaviour
 				}
 			}
 		}
-		else
+		else if (mLocalFile)
 		{
 			// load a local file
 			string str = LocalMetaDir + mPmContainer.PMissions[i].Files[j].FileName;

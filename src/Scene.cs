@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 [Serializable]
@@ -65,7 +66,7 @@ public class Scene
 					cur.x = prev.x + 20;
 					// Writes the fixed position back in place, since the list holds the same
 					// Location objects as the scene.
-					loc_list[i].Position = cur.x.ToString()+","+cur.y.ToString()+","+cur.z.ToString();
+					loc_list[i].Position = cur.x.ToString(CultureInfo.InvariantCulture)+","+cur.y.ToString(CultureInfo.InvariantCulture)+","+cur.z.ToString(CultureInfo.InvariantCulture);
 				}
 			}
 			prev = cur;

@@ -58,7 +58,7 @@ public class TickerTape : MonoBehaviour {
     }
 
     void Setup(){
-        if(_tickerContainer == null)
+        if(_tickerContainer == null || _tickerContainer.Tickers == null || _tickerContainer.Tickers.Length == 0)
             return;
 
         errorMsg.enabled = false;
@@ -69,7 +69,6 @@ public class TickerTape : MonoBehaviour {
             tickerArea = Utils.GetWorldRect (rTrans);
         }
         tickerPtr = 0;
-        // Assumes Tickers holds at least one entry; an empty or null array throws here.
         string tickerStr= _tickerContainer.Tickers [tickerPtr].Anchor;
         tickerText.text = tickerStr;
 
@@ -91,7 +90,7 @@ public class TickerTape : MonoBehaviour {
             Setup();
         }
 
-        if(_tickerContainer == null || _tickerContainer.Tickers == null )
+        if(_tickerContainer == null || _tickerContainer.Tickers == null || _tickerContainer.Tickers.Length == 0)
             return;
         pause++;
         if (pause > maxPause) {

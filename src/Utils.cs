@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine.UI;
 using UnityEngine.Purchasing;
@@ -116,7 +117,7 @@ public static class Utils
     if (vec != null && !vec.Equals (string.Empty)) {
       string[] values = vec.Split (',');
       for (int i = 0; i < 3; i++) {
-        ret [i] = float.Parse (values [i]);
+        ret [i] = float.Parse (values [i], CultureInfo.InvariantCulture);
       }
     }
     return ret;
@@ -203,9 +204,9 @@ public static class Utils
   // If other object is on body's left, angle is negative
   public static float GetAngleBetween(Transform obj, Transform other){
     Vector3 delta = other.position - obj.position; 
-    // The offset is expressed in other's local axes, and Atan2 measures it from other's local +x
+    // The offset is expressed in obj's local axes, and Atan2 measures it from obj's local +x
     // in its x-y plane, within [-180, 180] degrees.
-    delta = other.InverseTransformDirection (delta);
+    delta = obj.InverseTransformDirection (delta);
     float angle = Mathf.Atan2(delta.y,delta.x)*Mathf.Rad2Deg; // in Degrees
     return angle;
   }
@@ -267,7 +268,7 @@ public static class Utils
   // Return the angle in the range (-180,180)
   // Outside of this nothing should fire
   public static float GetAngle180(float angle){
-    // C# % keeps the sign of the dividend. For example, 450 gives 90, 270 gives 90 and -370 gives
+    // C# % keeps the sign of the dividend. For example, 450 gives 90, 270 gives -90 and -370 gives
     // -10.
     float mod = angle%360.0f; // We can never pass 360
     if (mod > 0 && mod <= 180.0f)
@@ -275,7 +276,9 @@ public static class Utils
     if (mod < 0 && mod > -180.0f)
       return mod;
     if (mod > 180.0f && mod < 360.0f)
-      return 360.0f - mod;
+      return mod - 360.0f;
+    if (mod <= -180.0f)
+      return mod + 360.0f;
     if (mod == 360)
       return 0.0f;
     return 0.0f;
@@ -355,7 +358,7 @@ public static class Utils
       {
         // Returns null only when LoadData has no instance.
         if(LoadData.inst != null)
-          return LoadData.inst.GetDailyScene().Scenes[0];
+          return GetDailyScene();
         return null;
       }
     }
@@ -681,6 +684,7 @@ public static class Utils
     AndroidJavaClass uc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
     AndroidJavaClass dm = new AndroidJavaClass("android.util.DisplayMetrics");
     AndroidJavaObject metrics = new AndroidJavaObject("android.util.DisplayMetrics");
+    uc.GetStatic<AndroidJavaObject>("currentActivity").Call<AndroidJavaObject>("getWindowManager").Call<AndroidJavaObject>("getDefaultDisplay").Call("getMetrics", metrics);
     float xdpi = metrics.Get<float>("xdpi");
     float ydpi = metrics.Get<float>("ydpi");
     // The result is a diagonal in inches. A 1080x1920 screen at 400 dpi measures 2.7 by 4.8

@@ -76,6 +76,15 @@ public class LoadDataTests
             float x = run.Find("NewsPanel").transform.position.x;
             run.Run("click PullOutButton", "frames 20");
             Assert.True(run.Find("NewsPanel").transform.position.x <= x - 400);
+
+            // A ticker file with no stories: the menu comes up without one, and a tap there opens
+            // nothing.
+            string root = run.ServerWithout("www.game-studio.example/daily/Ticker.json");
+            File.WriteAllText(Path.Combine(root, "www.game-studio.example/daily/Ticker.json"), "{\"Tickers\":[]}");
+            run.WwwRoot = root;
+            run.Restart();
+            run.Run("frames 2", "touch 960 40 began", "touch 960 40 ended", "wait 10");
+            Assert.Empty(StandIn.OpenedUrls);
         }
     }
 }

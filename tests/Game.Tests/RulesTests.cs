@@ -1,6 +1,7 @@
 // The first commit's rules the jobs rest on: stars, mission positions, the same-day check, the
 // position strings, best scores and stars, the guided-weapons split.
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -31,17 +32,26 @@ public class RulesTests
     }
 
     [Fact]
-    public void MissionPositions_SortByZThenX_CloseOnesPushed20Apart()
+    public void MissionPositions_SortByZThenX_CloseOnesPushed20Apart_WhateverTheLocale()
     {
+        // Also on a machine whose locale writes a half as "0,5".
+        CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+        comma.NumberFormat.NumberDecimalSeparator = ",";
+        comma.NumberFormat.NumberGroupSeparator = ".";
         using (new GameRun(online: false))
         {
-            SceneContainer sc = SceneContainer.CreateFromJSON("{\"Scenes\":[{\"SceneObjects\":["
-                + "{\"Locations\":[{\"Position\":\"30,0,0\"},{\"Position\":\"5,0,0\"},{\"Position\":\"-500,0,40\"}]},"
-                + "{\"Locations\":[{\"Position\":\"0,0,0\"},{\"Position\":\"41.5,2,0\"},{\"Position\":\"-490,0,40\"}]}]}]}");
-            SceneObject[] so = sc.Scenes[0].SceneObjects;
-            // z 0: 0, 5, 30, 41.5 become 0, 20, 40, 60; z 40: -500, -490 become -500, -480.
-            Assert.Equal(new[] { "40,0,0", "20,0,0", "-500,0,40" }, so[0].Locations.Select(l => l.Position));
-            Assert.Equal(new[] { "0,0,0", "60,2,0", "-480,0,40" }, so[1].Locations.Select(l => l.Position));
+            foreach (CultureInfo culture in new[] { CultureInfo.InvariantCulture, comma })
+            {
+                CultureInfo.CurrentCulture = culture;
+                SceneContainer sc = SceneContainer.CreateFromJSON("{\"Scenes\":[{\"SceneObjects\":["
+                    + "{\"Locations\":[{\"Position\":\"30,0,0\"},{\"Position\":\"5,0,0\"},{\"Position\":\"-500,0,40\"}]},"
+                    + "{\"Locations\":[{\"Position\":\"0.5,0,0\"},{\"Position\":\"41.5,2,0\"},{\"Position\":\"-490,0,40\"}]}]}]}");
+                CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+                SceneObject[] so = sc.Scenes[0].SceneObjects;
+                // z 0: 0.5, 5, 30, 41.5 become 0.5, 20.5, 40.5, 60.5; z 40: -500, -490 become -500, -480.
+                Assert.Equal(new[] { "40.5,0,0", "20.5,0,0", "-500,0,40" }, so[0].Locations.Select(l => l.Position));
+                Assert.Equal(new[] { "0.5,0,0", "60.5,2,0", "-480,0,40" }, so[1].Locations.Select(l => l.Position));
+            }
         }
     }
 
