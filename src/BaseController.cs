@@ -81,7 +81,8 @@ public class BaseController : MonoBehaviour
 
 		for (int i = 0; i < DamageArray.Length; i++) 
 		{
-			DamageArray [i].SetActive (false);
+			if (DamageArray [i] != null)
+				DamageArray [i].SetActive (false);
 		}
 	}
 
@@ -118,7 +119,7 @@ public class BaseController : MonoBehaviour
 			flagTexture = _FlagCze;
 		else if (countryCode.Equals ("DNK"))
 			flagTexture = _FlagDnk;
-		else if (countryCode.Equals ("GCE"))
+		else if (countryCode.Equals ("GRC"))
 			flagTexture = _FlagGce;
 		else if (countryCode.Equals ("HUN"))
 			flagTexture = _FlagHun;
@@ -236,11 +237,11 @@ public class BaseController : MonoBehaviour
 		}
 		else if (col.gameObject.name.StartsWith("Friendly_Abrams") && mHealth < 1000)
 		{
-			mHealth += 100;	// friendlies healing the base
+			mHealth = Mathf.Min (mHealth + 100, 1000);	// friendlies healing the base
 		}
 		else if (col.gameObject.name.StartsWith ("Friendly_Humvee") && mHealth < 1000) 
 		{
-			mHealth += 50;	// friendlies healing the base
+			mHealth = Mathf.Min (mHealth + 50, 1000);	// friendlies healing the base
 		}
 		else if (col.gameObject.tag.Equals ("Player"))	// player hit this base
 		{

@@ -24,12 +24,13 @@ public class CrashCamController : MonoBehaviour
 		}
 
 		// Disables the main camera so this one renders; fog is still enabled on the main camera's
-		// component.
-		Camera.main.enabled = false;
+		// component, found before it is disabled.
+		Camera mainCamera = Camera.main;
+		mainCamera.enabled = false;
 
 		if (GameSettings.IsHighQuality ()) 
 		{
-			UnityStandardAssets.ImageEffects.GlobalFog fog = Camera.main.GetComponent<UnityStandardAssets.ImageEffects.GlobalFog> ();
+			UnityStandardAssets.ImageEffects.GlobalFog fog = mainCamera.GetComponent<UnityStandardAssets.ImageEffects.GlobalFog> ();
 			if (fog != null)
 				fog.enabled = true;
 		}

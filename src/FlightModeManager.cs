@@ -149,8 +149,8 @@ public class FlightModeManager : MonoBehaviour {
     {
         mAnim.SetInteger(mFlightModeHash, 0);
         Invoke("ControlsHelper", 0.3f);
-        // Uses mAnimLoc, which this class never assigns, so the aircraft goes to whatever that
-        // field holds.
+        // Moves the aircraft root to where the animated child ended up, as after the reversal.
+        mAnimLoc = this.transform.position;
         mAircraft.gameObject.transform.position = mAnimLoc;
         mAircraft.StopStalling();
         this.transform.localPosition = new Vector3(0, 0, 0);

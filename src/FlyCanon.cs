@@ -41,8 +41,8 @@ public class FlyCanon : MonoBehaviour {
         theta = null;
 
         float v = bulletSpeed;
-        // diff points from target to shooter, so y is positive when the shooter is higher.
-        Vector3 diff = from - to;
+        // diff points from shooter to target, so y is positive when the target is higher.
+        Vector3 diff = to - from;
         float y = diff.y;
         diff.y = 0;
         float x = diff.magnitude;

@@ -363,7 +363,10 @@ public class FlyJet : MonoBehaviour
         // Flight resumes at 10% above the initial speed. For example, 7.3 becomes 8.03.
         CurrVelocity = InitVelocity*1.1f;
         SetControlsOff(false);
-        mHudController.BlinkStall(false);
+        if (mHudController != null)
+        {
+            mHudController.BlinkStall(false);
+        }
     }
 
 	void FixedUpdate ()
@@ -462,7 +465,7 @@ public class FlyJet : MonoBehaviour
                 }
             }
             float incr = m_rollIncr;
-            if ((m_fracRolled <= 0.25f) && (m_fracRolled >= 0.75f))
+            if ((m_fracRolled <= 0.25f) || (m_fracRolled >= 0.75f))
             {
                 incr = (m_rollIncr / 3);
             }
@@ -474,7 +477,8 @@ public class FlyJet : MonoBehaviour
             if (m_fracRolled <= 1)
             {
                 // Each step rolls by the increment times 180 degrees. The fractions add up to 1,
-                // giving a half roll: with 0.025 that is 40 steps of 4.5 degrees.
+                // giving a half roll: with 0.025, steps of 4.5 degrees in the middle half and of
+                // 1.5 degrees in the first and last quarters.
                 rollDirection(incr * 180);
             }
             moveObject(m_currDir);
@@ -1343,7 +1347,7 @@ public class FlyJet : MonoBehaviour
                 {
                     SceneHelper.inst.DisplayAmmoTarget(hit.point);
                 }
-                else
+                else if (SceneHelper.inst != null)
                 {
                     SceneHelper.inst.DisplayAmmoTarget(null);
                 }

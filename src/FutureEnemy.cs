@@ -6,6 +6,7 @@ using System;
 /// </summary>
 public class FutureEnemy : IComparable<FutureEnemy>
 {
+    public string Type;
     public string Prefab;
     public string Position;
     public string Rotation;

@@ -977,6 +977,7 @@ public class HudController : MonoBehaviour
 		}
 		_scudLaunchText.enabled = false;
 		_scudTimeText.enabled = false;
+		mScudCoroutine = null;
 	}
 
 	public void StartGameCountdown ()

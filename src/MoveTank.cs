@@ -312,7 +312,9 @@ public class MoveTank : MonoBehaviour {
             if (hudUpdated) {
                 timeToLaunch = -1;
                 hudUpdated = false;
-                mHudController.DecrMissileWarning(target);
+                if (mHudController != null) {
+                    mHudController.DecrMissileWarning(target);
+                }
             }
         }
 
@@ -562,8 +564,10 @@ public class MoveTank : MonoBehaviour {
             }
             else {
                 objectInstance = Instantiate(bulletObject, pos, viewRotation) as Rigidbody;
+                if (SceneLoader.inst != null) {
+                    objectInstance.transform.localScale *= SceneLoader.inst.GetScaleFactor();
+                }
             }
-            objectInstance.transform.localScale *= SceneLoader.inst.GetScaleFactor();
             FlyMissile fm = objectInstance.GetComponent(typeof(FlyMissile)) as FlyMissile;
             if (fm != null) {
                 fm.SetTarget(target);
@@ -591,9 +595,11 @@ public class MoveTank : MonoBehaviour {
 
             // Lead the aircraft using its velocity. The shooter is treated as stationary, so the
             // shooter velocity is zero. Only the direction is kept and scaled to BulletSpeed.
-            Vector3 interceptPos = PhysicsUtils.FirstOrderIntercept(mAmmoLoc.transform.position, Vector3.zero,
+            // Without an ammo location the round leaves from pos, as CreateBullet places it.
+            Vector3 from = mAmmoLoc != null ? mAmmoLoc.transform.position : pos;
+            Vector3 interceptPos = PhysicsUtils.FirstOrderIntercept(from, Vector3.zero,
                                                     BulletSpeed, target.transform.position, SceneLoader.inst.GetAircraft().GetVelocity())
-                                                    - mAmmoLoc.transform.position;
+                                                    - from;
             interceptPos = interceptPos.normalized * BulletSpeed;
             if (objectInstance != null) {
                 objectInstance.velocity = interceptPos;
@@ -647,8 +653,8 @@ public class MoveTank : MonoBehaviour {
         }
         else {
             rb = Instantiate(bulletObject, pos, transform.rotation) as Rigidbody;
-            rb.transform.localScale *= SceneLoader.inst.GetScaleFactor();
             if (SceneLoader.inst != null) {
+                rb.transform.localScale *= SceneLoader.inst.GetScaleFactor();
                 SceneLoader.inst.AddObject(rb.gameObject);
             }
         }
@@ -1026,6 +1032,10 @@ public class MoveTank : MonoBehaviour {
     }
 
     private void SmokeParticlesOn() {
+        // Without a smoke puff there are no emission modules to set.
+        if (smokepuffObject == null) {
+            return;
+        }
         mSmokeParticles.rate = new ParticleSystem.MinMaxCurve(500.0f);
         mSmokeFireball.rate = new ParticleSystem.MinMaxCurve(500.0f);
         if (mSmokeLight != null) {

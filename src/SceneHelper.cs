@@ -415,6 +415,7 @@ public class SceneHelper : MonoBehaviour {
                     if( mVehicleList[i].GetThreatLevel() > threatLevel ) {
                         threatLevel = mVehicleList[i].GetThreatLevel();
                         mAmmoTarget = mVehicleList[i];
+                        dist = Mathf.Abs( pt.x - initPos.x );
                     } else
                     if( mVehicleList[i].GetThreatLevel() == threatLevel ) {
                         float d = Mathf.Abs( pt.x - initPos.x );
@@ -489,7 +490,7 @@ public class SceneHelper : MonoBehaviour {
         float dist = System.Single.PositiveInfinity;
         int idx = -1;
         for( int i=0; i<mVehicleList.Count; i++ ) {
-            if( mVehicleList[i] == null ) {
+            if( mVehicleList[i] == null || mVehicleList[i].GetGo() == null ) {
                 continue;
             }
             if( !mVehicleList[i].IsEnemy() ) {
@@ -519,7 +520,7 @@ public class SceneHelper : MonoBehaviour {
         float delta = Mathf.Max( Mathf.Abs( pt.x - lo.x ), Mathf.Abs( pt.x - hi.x ) );
         int idx = -1;
         for( int i=0; i<mVehicleList.Count; i++ ) {
-            if( mVehicleList[i] == null ) {
+            if( mVehicleList[i] == null || mVehicleList[i].GetGo() == null ) {
                 continue;
             }
             if( !mVehicleList[i].IsEnemy() ) {
@@ -1072,6 +1073,9 @@ public class SceneHelper : MonoBehaviour {
         }
 
         public int GetThreatLevel() {
+            if( mMoveTank == null ) {
+                return 0;
+            }
             return mMoveTank.threatLevel;
         }
 

@@ -312,9 +312,7 @@ public class SceneLoader : MonoBehaviour {
                 if (_futureEnemies[0].fTime <= now)
                 {
                     FutureEnemy fe = _futureEnemies[0];
-                    // The queued entry keeps no Type, so every timed spawn is a plain enemy that
-                    // blinks before it counts.
-                    CreateEnemyAt(null, fe.Prefab, fe.Force, fe.Position, fe.Rotation, fe.StopAt);
+                    CreateEnemyAt(fe.Type, fe.Prefab, fe.Force, fe.Position, fe.Rotation, fe.StopAt);
                     _futureEnemies.RemoveAt(0);
                 }
             }
@@ -1309,7 +1307,7 @@ public class SceneLoader : MonoBehaviour {
             GameObject av = Utils.GetChildGameObject(goE, "Av10");
             if (av != null)
             {
-                if (_aircraft.gameObject.name.StartsWith("Plane_F-35"))
+                if (_aircraft != null && _aircraft.gameObject.name.StartsWith("Plane_F-35"))
                 {
                     av.SetActive(true);
                 }
@@ -1347,6 +1345,7 @@ public class SceneLoader : MonoBehaviour {
                 else
                 {
                     FutureEnemy fe = new FutureEnemy();
+                    fe.Type = sobjs[j].Type;
                     fe.Prefab = sobjs[j].Prefab;
                     fe.Position = sobjs[j].Locations[i].Position;
                     fe.Rotation = sobjs[j].Locations[i].Rotation;

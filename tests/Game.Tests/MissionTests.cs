@@ -1,5 +1,6 @@
 // Issue 10: a mission played from the briefing's Play button to a win or a loss, and the rules the
-// outcome rests on: timed spawns, kills scoring, blinking units, weapon cycling.
+// outcome rests on: timed spawns, kills scoring, blinking units, the base's health, the Scud
+// countdown, weapon cycling.
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,21 +11,30 @@ using Xunit;
 public class MissionTests
 {
     // A range as a day's mission kept from the server: a jeep at the start, then trucks due at 8, 2
-    // and 4 seconds, listed out of order; two bombs and the cannon.
-    static readonly string RangeMission = "{\"Scenes\":[{\"id\":\"RANGE\",\"UID\":3000,\"Aircraft\":\"A10\",\"SkySetting\":\"MIDDAY\","
-        + "\"AircraftPos\":\"-1450,90,0\",\"Bombs\":2,\"Canons\":50,\"InitWeapon\":\"Bombs\",\"InitSpeed\":0.5,\"Fuel\":100,"
-        + "\"SceneObjects\":[" + Unit("UAZ3", -300, 0) + "," + Unit("GAZ_fuel", 300, 8) + "," + Unit("GAZ_openbed", 100, 2) + ","
-        + Unit("GAZ_closedbed", 200, 4) + "]}]}";
+    // and 4 seconds, listed out of order, and a Humvee of ours far off at 1 second; two bombs and
+    // the cannon.
+    static readonly string RangeMission = Range(Unit("enemies/Enemy_UAZ3", -300, 0) + "," + Unit("enemies/Enemy_GAZ_fuel", 300, 8) + ","
+        + Unit("enemies/Enemy_GAZ_openbed", 100, 2) + "," + Unit("enemies/Enemy_GAZ_closedbed", 200, 4) + ","
+        + Unit("friendly/Friendly_Humvee", 1500, 1, "FRIEND"));
 
-    static string Unit(string kind, int x, int time)
+    static string Range(string units)
     {
-        return "{\"Prefab\":\"enemies/Enemy_" + kind + "\",\"Locations\":[{\"Position\":\"" + x + ",0,0\",\"Rotation\":\"0,-90,0\",\"fTime\":" + time + "}]}";
+        return "{\"Scenes\":[{\"id\":\"RANGE\",\"UID\":3000,\"Aircraft\":\"A10\",\"SkySetting\":\"MIDDAY\","
+            + "\"AircraftPos\":\"-1450,90,0\",\"Bombs\":2,\"Canons\":50,\"InitWeapon\":\"Bombs\",\"InitSpeed\":0.5,\"Fuel\":100,"
+            + "\"SceneObjects\":[" + units + "]}]}";
     }
 
-    // Offline, with the range as the cached daily mission; played from its briefing.
-    static void PlayRange(GameRun run)
+    static string Unit(string prefab, int x, int time, string type = "", int stopAt = 10000)
     {
-        File.WriteAllText(Path.Combine(run.DataPath, "DailyMissionCache.fc"), RangeMission);
+        return "{\"Type\":\"" + type + "\",\"Prefab\":\"" + prefab + "\",\"Locations\":[{\"Position\":\"" + x
+            + ",0,0\",\"Rotation\":\"0,-90,0\",\"fTime\":" + time + ",\"StopAt\":" + stopAt + "}]}";
+    }
+
+    // Offline, with the range (or another mission) as the cached daily mission; played from its
+    // briefing.
+    static void PlayRange(GameRun run, string mission = null)
+    {
+        File.WriteAllText(Path.Combine(run.DataPath, "DailyMissionCache.fc"), mission ?? RangeMission);
         run.Restart();
         Random.InitState(1);
         run.AddPlayer("Ann");
@@ -100,7 +110,7 @@ public class MissionTests
     }
 
     [Fact]
-    public void TimedEnemiesSpawnInTimeOrder_KillsScore_AndOnlyTheLastBlinkEndingLetsTheWinCome()
+    public void TimedUnitsSpawnInTimeOrder_AFriendCountsAsOurs_KillsScore_AndOnlyTheLastBlinkEndingLetsTheWinCome()
     {
         using (GameRun run = new GameRun(online: false))
         {
@@ -117,7 +127,9 @@ public class MissionTests
                 }
                 run.Run("wait 0.5");
             }
-            Assert.Equal(new[] { "0.25 Enemy_UAZ3(Clone)", "2.25 Enemy_GAZ_openbed(Clone)", "4.25 Enemy_GAZ_closedbed(Clone)" }, came);
+            Assert.Equal(new[] { "0.25 Enemy_UAZ3(Clone)", "1.25 Friendly_Humvee(Clone)", "2.25 Enemy_GAZ_openbed(Clone)",
+                "4.25 Enemy_GAZ_closedbed(Clone)" }, came);
+            Assert.Equal("FRIENDLIES 1/1", run.Text("Friendlies"));
 
             // The three bombed: 300 + 100 + 150.
             foreach (string unit in new[] { "Enemy_UAZ3(Clone)", "Enemy_GAZ_openbed(Clone)", "Enemy_GAZ_closedbed(Clone)" })
@@ -135,6 +147,33 @@ public class MissionTests
             run.Run("wait 6");
             Assert.True(run.IsShown("NextPanel"));
             Assert.StartsWith("KILLS 750\n", run.Text("Bonus"));
+        }
+    }
+
+    [Fact]
+    public void Base_HealedByAFriendNoFurtherThanFull_AndASecondScudGetsItsOwnCountdown()
+    {
+        using (GameRun run = new GameRun(online: false))
+        {
+            // A Scud launching at once, and another due at 38 s, both past their stop lines.
+            PlayRange(run, Range(Unit("enemies/Enemy_Scud", 1500, 0, "", 2000) + "," + Unit("enemies/Enemy_Scud", 1400, 38, "", 2000)));
+            run.Run("wait 1");
+            Assert.Equal("035", run.Text("ScudTime"));
+
+            // A shell on the base, a Humvee of ours reaching it, another shell: 990, 1000, 990.
+            GameObject theBase = run.Find("TheBase(Clone)");
+            foreach (string arrival in new[] { "weapons/weapon Enemy Mortar", "friendly/Friendly_Humvee", "weapons/weapon Enemy Mortar" })
+            {
+                Object.Instantiate(Resources.Load<GameObject>(arrival), theBase.transform.position + Vector3.up * 10, Quaternion.identity);
+                run.Run("frames 2");
+            }
+            Assert.Equal("BASE 99%", run.Text("BaseHealth"));
+
+            // The first countdown runs out; the second launch shows its own.
+            run.Run("wait 36");
+            Assert.Null(run.Text("ScudTime"));
+            run.Run("wait 2");
+            Assert.Equal("035", run.Text("ScudTime"));
         }
     }
 

@@ -1,5 +1,5 @@
-// The first commit's rules the jobs rest on: stars, mission positions, the same-day check, the
-// position strings, best scores and stars, the guided-weapons split.
+// The first commit's rules the jobs rest on: stars, mission positions, the shells' firing angle,
+// the same-day check, the position strings, best scores and stars, the guided-weapons split.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -52,6 +52,21 @@ public class RulesTests
                 Assert.Equal(new[] { "40.5,0,0", "20.5,0,0", "-500,0,40" }, so[0].Locations.Select(l => l.Position));
                 Assert.Equal(new[] { "0.5,0,0", "60.5,2,0", "-480,0,40" }, so[1].Locations.Select(l => l.Position));
             }
+        }
+    }
+
+    [Fact]
+    public void ShellAngle_HitsTargetsAboveAndBelowTheGun()
+    {
+        // The flat arc at 60 units a second to targets 200 away, 50 higher and 50 lower: the
+        // shell's height there is the target's.
+        foreach (float rise in new[] { 50f, -50f })
+        {
+            float? theta;
+            FlyCanon.CalculateAngleToHitTarget(new Vector3(10, 5, 0), new Vector3(210, 5 + rise, 0), 60, false, out theta);
+            float a = theta.Value * Mathf.Deg2Rad;
+            float height = 200 * Mathf.Tan(a) - 9.81f * 200 * 200 / (2 * 60 * 60 * Mathf.Cos(a) * Mathf.Cos(a));
+            Assert.InRange(height, rise - 0.1f, rise + 0.1f);
         }
     }
 
