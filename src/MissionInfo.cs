@@ -37,7 +37,7 @@ public class MissionInfo : MonoBehaviour {
 
   void OnApplicationPause(bool state) {
     if(state) return;
-    LoadData.inst.LoadScene();
+    if (LoadData.inst != null) LoadData.inst.LoadScene();
   }
   
   void LoadPage() {

@@ -75,7 +75,7 @@ public class SkySetting
     {
         if (IsSet(density))
         {
-            mFogDensity = float.Parse(density);
+            mFogDensity = float.Parse(density, System.Globalization.CultureInfo.InvariantCulture);
         }
     }
 
