@@ -1,4 +1,4 @@
-// Issue 7: the mission briefing and the weapon upgrades shop.
+// The mission briefing and the weapon upgrades shop.
 using System.Linq;
 using GameAnalyticsSDK;
 using UnityEngine;

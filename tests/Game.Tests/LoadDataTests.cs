@@ -1,4 +1,4 @@
-// Issue 5: the game loads its data at start-up (daily mission, ticker and news, reminders).
+// The game loads its data at start-up (daily mission, ticker and news, reminders).
 using System;
 using System.IO;
 using System.Linq;

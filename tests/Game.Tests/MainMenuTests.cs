@@ -1,4 +1,4 @@
-// Issue 6: the main menu's local players and local scoreboard.
+// The main menu's local players and local scoreboard.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-// Issue 10: a mission played from the briefing's Play button to a win or a loss, and the rules the
+// A mission played from the briefing's Play button to a win or a loss, and the rules the
 // outcome rests on: timed spawns, kills scoring, blinking units, the base's health, the Scud
 // countdown, weapon cycling.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 8: previous missions, listed by month and started from the list.
+// Previous missions, listed by month and started from the list.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;

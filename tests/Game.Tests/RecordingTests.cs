@@ -1,4 +1,4 @@
-// Issue 12: recording (ViewFinderController) as the game scene starts and stops it.
+// Recording (ViewFinderController) as the game scene starts and stops it.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The first commit's rules the jobs rest on: stars, mission positions, the shells' firing angle,
+// The game's rules that play rests on: stars, mission positions, the shells' firing angle,
 // the same-day check, the position strings, best scores and stars, the guided-weapons split.
 using System;
 using System.Globalization;

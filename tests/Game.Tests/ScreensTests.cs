@@ -1,4 +1,4 @@
-// Issue 12: the screens only `open` reaches; here the hangar.
+// The screens only `open` reaches; here the hangar.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Issues 9 and 15: the settings screen keeps every option and reads it back, and the mission
+// The settings screen keeps every option and reads it back, and the mission
 // obeys them.
 using System.Linq;
 using CnControls;

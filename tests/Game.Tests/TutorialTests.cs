@@ -1,4 +1,4 @@
-// Issue 11: the tutorial chain and free play.
+// The tutorial chain and free play.
 using System.Linq;
 using GameAnalyticsSDK;
 using MadLevelManager;
