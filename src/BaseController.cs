@@ -55,8 +55,7 @@ public class BaseController : MonoBehaviour
 		SetFlag ();
 
 		// Fixed world spot for the base, set on every load.
-		Vector3 pos = new Vector3 (-1615.0f, 0, 4.0f);
-		gameObject.transform.position = pos;
+		gameObject.transform.position = new Vector3 (-1615.0f, 0, 4.0f);
 	}
 
 	// Use this for initialization

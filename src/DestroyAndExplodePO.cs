@@ -58,7 +58,7 @@ public class DestroyAndExplodePO : MonoBehaviour
             }
             else
             {
-                GameObject go = Instantiate(detonator, pos, Quaternion.identity) as GameObject;
+                GameObject go = Instantiate(detonator, pos, Quaternion.identity);
                 Destroy(go, DetonatorTime);
             }
         }

@@ -48,10 +48,10 @@ public class FlyCanon : MonoBehaviour {
         float x = diff.magnitude;
         float g = 9.81f;
 
-        float sqrt = v * v * v * v - g * (g * x * x + 2 * y * v * v);
-        if (sqrt >= 0)
+        float discriminant = v * v * v * v - g * (g * x * x + 2 * y * v * v);
+        if (discriminant >= 0)
         {
-            float root = Mathf.Sqrt(sqrt);
+            float root = Mathf.Sqrt(discriminant);
             float numerator = g * x;
 
             if (angleHigh)

@@ -580,16 +580,16 @@ public class FlyJet : MonoBehaviour
         Vector3 dir = newPos - transform.position;
         // This is a perpendicular to the heading that points to the upper side, whether the
         // aircraft flies right or left. For example, both (1,0) and (-1,0) give (0,1).
-        Vector3 newDir = new Vector3(-m_dir.y, m_dir.x, 0);
+        Vector3 perpDir = new Vector3(-m_dir.y, m_dir.x, 0);
         if (Vector3.Dot(m_dir, Vector3.left) > 0)
         {
-            newDir = new Vector3(m_dir.y, -m_dir.x, 0);
+            perpDir = new Vector3(m_dir.y, -m_dir.x, 0);
         }
         Vector3 adjPos = newPos;
         // Within 30 units of the terrain, a target behind and below the heading is raised by its
         // distance plus 2, so the turn loops upward instead of into the ground.
         if (transform.position.y < mCurrentTerrainHeight+30f &&
-            (Vector3.Dot(m_dir, dir) < 0) && (Vector3.Dot(newDir, dir) < 0))
+            (Vector3.Dot(m_dir, dir) < 0) && (Vector3.Dot(perpDir, dir) < 0))
         {
             float offset = Vector3.Distance(transform.position, newPos)+2;
             adjPos.y = adjPos.y + offset;
@@ -712,14 +712,14 @@ public class FlyJet : MonoBehaviour
 
         // This is the dot product of the heading with up, so 1 in a vertical climb, 0 when level
         // and -1 in a vertical dive.
-        float angle = Vector3.Dot(dir.normalized, Vector2.up);
+        float upComponent = Vector3.Dot(dir.normalized, Vector2.up);
         // With the defaults, a vertical climb takes off 1.3 × 0.18 = 0.234 per step.
-        float drag = DragFactor * angle * Acceleration;
+        float drag = DragFactor * upComponent * Acceleration;
 
         // With a negative DragFactor, the drag ignores Acceleration and uses the factor directly.
         if(DragFactor<0)
         {
-            drag = DragFactor * angle;
+            drag = DragFactor * upComponent;
         }
         // Diving produces negative drag, which speeds the aircraft up at only 75% of the rate it
         // loses speed when climbing.
@@ -1212,9 +1212,8 @@ public class FlyJet : MonoBehaviour
             {
                 dropPos = mFlareLoc.transform.position;
             }
-            Rigidbody bombInstance = ObjectPoolManager.GetObject(flareObject, dropPos, this.transform.rotation);
-            float f = CurrVelocity;
-            Vector3 vel = transform.TransformDirection(Vector3.right * f);
+            Rigidbody flareInstance = ObjectPoolManager.GetObject(flareObject, dropPos, this.transform.rotation);
+            Vector3 vel = transform.TransformDirection(Vector3.right * CurrVelocity);
             vel.y = 0;
             // Flares keep no forward or vertical speed. They eject 40 units sideways in z,
             // alternating toward and away from the camera.
@@ -1224,7 +1223,7 @@ public class FlyJet : MonoBehaviour
                 vel.z = -vel.z;
             }
             flareTowardsCamera = !flareTowardsCamera;
-            bombInstance.velocity = vel;
+            flareInstance.velocity = vel;
             prevFlareTime = Time.time;
             flaresDropped++;
             numFlares--;
@@ -1531,11 +1530,11 @@ public class FlyJet : MonoBehaviour
     {
         // Smoke and trail objects are detached and live 4 more seconds, so they fade after the jet
         // is gone.
-        float childGrandParentLifetime = 4f;
-        Utils.DetachAndDestroyChild(gameObject, "FluffySmokeTrail", childGrandParentLifetime);
-        Utils.DetachAndDestroyChild(gameObject, "SmokeTrail", childGrandParentLifetime);
-        Utils.DetachAndDestroyChild(gameObject, "TrailObject1", childGrandParentLifetime);
-        Utils.DetachAndDestroyChild(gameObject, "TrailObject2", childGrandParentLifetime);
+        float detachedLifetime = 4f;
+        Utils.DetachAndDestroyChild(gameObject, "FluffySmokeTrail", detachedLifetime);
+        Utils.DetachAndDestroyChild(gameObject, "SmokeTrail", detachedLifetime);
+        Utils.DetachAndDestroyChild(gameObject, "TrailObject1", detachedLifetime);
+        Utils.DetachAndDestroyChild(gameObject, "TrailObject2", detachedLifetime);
         
         Vector3 pos = transform.position;
         GameObject temp = Utils.GetChildGameObject(gameObject, "BombLOC");
@@ -1543,7 +1542,7 @@ public class FlyJet : MonoBehaviour
         {
             pos = temp.transform.position;
         }
-        temp = (GameObject)Object.Instantiate(detonatorObject, pos, Quaternion.identity);
+        temp = Object.Instantiate(detonatorObject, pos, Quaternion.identity);
         if (SceneLoader.inst != null)
         {
             SceneLoader.inst.AddObject(temp);
@@ -1598,8 +1597,7 @@ public class FlyJet : MonoBehaviour
             }
         }
         // This delay gives the final turn or roll time to play.
-        float time = 1f; //Give the animation time to happen
-        Invoke("ShowOutro", time);
+        Invoke("ShowOutro", 1f); //Give the animation time to happen
     }
 
     private void ShowOutro()

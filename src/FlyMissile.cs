@@ -92,16 +92,16 @@ public class FlyMissile : MonoBehaviour {
         if (transform.position.y - mInitHeight < 20) {
             if (mTarget != null) {
                 mThrust = 1.5f;
-                Vector3 pto = mTarget.transform.position;
-                Vector3 pme = this.transform.position;
-                if (pto.x < pme.x) {  // so it is facing the dude
-                    pme.x = pme.x - mThrust / 10;
+                Vector3 targetPos = mTarget.transform.position;
+                Vector3 myPos = this.transform.position;
+                if (targetPos.x < myPos.x) {  // so it is facing the dude
+                    myPos.x = myPos.x - mThrust / 10;
                 }
                 else {
-                    pme.x = pme.x + mThrust / 10;
+                    myPos.x = myPos.x + mThrust / 10;
                 }
-                pme.y += mThrust;
-                this.transform.position = pme;
+                myPos.y += mThrust;
+                this.transform.position = myPos;
                 return;
             }
         }

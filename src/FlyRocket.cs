@@ -102,10 +102,10 @@ public class FlyRocket : MonoBehaviour {
   }
 
   void RotateRocket() {
-    float angleToPlayer = GeomUtils.calcAngle(mDir, Vector3.right);
-    Quaternion quat = Quaternion.Euler(0, 0, -angleToPlayer);
+    float dirAngle = GeomUtils.calcAngle(mDir, Vector3.right);
+    Quaternion quat = Quaternion.Euler(0, 0, -dirAngle);
     if (!mIsLeftToRight) {
-      quat = Quaternion.Euler(180,0,angleToPlayer);
+      quat = Quaternion.Euler(180,0,dirAngle);
     }
     transform.rotation = quat;
   }
@@ -126,9 +126,9 @@ public class FlyRocket : MonoBehaviour {
     Invoke("AddTarget", 1);
   }
 
-  public void SetInitDir(Vector3 v, bool f) {  
+  public void SetInitDir(Vector3 v, bool leftToRight) {  
     mDir = v.normalized;
-    mIsLeftToRight = f;
+    mIsLeftToRight = leftToRight;
   }
 
   void AddTarget() {

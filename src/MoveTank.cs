@@ -190,9 +190,9 @@ public class MoveTank : MonoBehaviour {
         if (go != null) {
             go.SetActive(enabled);
         }
-        AudioSource audio1 = gameObject.GetComponent<AudioSource>();
-        if (audio1 != null) {
-            audio1.enabled = enabled;
+        AudioSource engineAudio = gameObject.GetComponent<AudioSource>();
+        if (engineAudio != null) {
+            engineAudio.enabled = enabled;
         }
 
         if (mTurret != null) {
@@ -377,16 +377,16 @@ public class MoveTank : MonoBehaviour {
 
         // Atan2(x, z) gives the yaw in the horizontal plane. DeltaAngle wraps the difference to
         // -180..180, so the turret turns the short way.
-        mLocalAngleA = Mathf.Atan2(mLocalFromDir.x, mLocalFromDir.z) * Mathf.Rad2Deg;
-        mLocalAngleB = Mathf.Atan2(mLocalToDir.x, mLocalToDir.z) * Mathf.Rad2Deg;
+        mBarrelAngle = Mathf.Atan2(mLocalFromDir.x, mLocalFromDir.z) * Mathf.Rad2Deg;
+        mTargetAngle = Mathf.Atan2(mLocalToDir.x, mLocalToDir.z) * Mathf.Rad2Deg;
 
-        mLocalAngDiff = Mathf.DeltaAngle(mLocalAngleA, mLocalAngleB);
+        mAngleDiff = Mathf.DeltaAngle(mBarrelAngle, mTargetAngle);
 
-        if (Mathf.Abs(mLocalAngDiff) < degsPer) {
+        if (Mathf.Abs(mAngleDiff) < degsPer) {
             mRotationOK = true;
         }
         else {
-            if (mLocalAngDiff < 0) {
+            if (mAngleDiff < 0) {
                 // Fixed degsPer per frame with no deltaTime, so the traverse speed follows the
                 // frame rate.
                 mTurret.transform.Rotate(0, -degsPer, 0, Space.World);
@@ -397,9 +397,9 @@ public class MoveTank : MonoBehaviour {
         }
     }
 
-    float mLocalAngleA = 0.0f;
-    float mLocalAngleB = 0.0f;
-    float mLocalAngDiff = 0.0f;
+    float mBarrelAngle = 0.0f;
+    float mTargetAngle = 0.0f;
+    float mAngleDiff = 0.0f;
 
     private void Elevate() {
         if (target == null) {
@@ -418,42 +418,42 @@ public class MoveTank : MonoBehaviour {
         mLocalFromDir = (mBarrelTip.transform.position - mBarrelLoc.transform.position);
         mLocalToDir = (target.transform.position - mBarrelLoc.transform.position);
         // Pitch is measured in the x-y plane, which treats the unit as firing along the x axis.
-        mLocalAngleA = Mathf.Atan2(mLocalFromDir.y, mLocalFromDir.x) * Mathf.Rad2Deg;
-        mLocalAngleB = 0.0f;
+        mBarrelAngle = Mathf.Atan2(mLocalFromDir.y, mLocalFromDir.x) * Mathf.Rad2Deg;
+        mTargetAngle = 0.0f;
         if (targetGround || targetBase) {
             // Ground and base targets need a ballistic arc rather than the straight line of sight.
-            mLocalAngleB = CalculateProjectileFiringSolution(mBarrelTip.transform.position, target.transform.position);
+            mTargetAngle = CalculateProjectileFiringSolution(mBarrelTip.transform.position, target.transform.position);
         }
         else {
-            mLocalAngleB = Mathf.Atan2(mLocalToDir.y, mLocalToDir.x) * Mathf.Rad2Deg;
+            mTargetAngle = Mathf.Atan2(mLocalToDir.y, mLocalToDir.x) * Mathf.Rad2Deg;
         }
 
         // Convert to 90 or 180 degree dregrees
-        if (mLocalAngleA > 90.0f) {
+        if (mBarrelAngle > 90.0f) {
             // Folding angles over 90, for example 120 to 60, lets a barrel facing negative x
             // measure elevation the same way as one facing positive x.
-            mLocalAngleA = 180.0f - mLocalAngleA;
+            mBarrelAngle = 180.0f - mBarrelAngle;
         }
-        if (mLocalAngleB > 90.0f) {
-            mLocalAngleB = 180.0f - mLocalAngleB;
+        if (mTargetAngle > 90.0f) {
+            mTargetAngle = 180.0f - mTargetAngle;
         }
 
-        mLocalAngDiff = Mathf.DeltaAngle(mLocalAngleA, mLocalAngleB);
+        mAngleDiff = Mathf.DeltaAngle(mBarrelAngle, mTargetAngle);
 
-        if (Mathf.Abs(mLocalAngDiff) < degsPer) {
+        if (Mathf.Abs(mAngleDiff) < degsPer) {
             mElevationOK = true;
         }
         else {
-            if (mLocalAngDiff < 0.0f) {
+            if (mAngleDiff < 0.0f) {
                 // The barrel stops stepping when the next step would cross minElevation or
                 // maxElevation, so mElevationOK may never become true for targets outside that
                 // band.
-                if ((mLocalAngleA - degsPer) > minElevation) {
+                if ((mBarrelAngle - degsPer) > minElevation) {
                     mBarrel.transform.Rotate(0, 0, degsPer, Space.World);
                 }
             }
             else {
-                if ((mLocalAngleA + degsPer) < maxElevation) {
+                if ((mBarrelAngle + degsPer) < maxElevation) {
                     mBarrel.transform.Rotate(0, 0, -degsPer, Space.World);
                 }
             }
@@ -517,15 +517,15 @@ public class MoveTank : MonoBehaviour {
             }
 
             // Elevation has no effect on this. Only direction matters
-            Vector3 target2 = Vector3.zero;
+            Vector3 shotDir = Vector3.zero;
             if (mBarrelTip != null && mBarrelLoc != null) {
-                target2 = (mBarrelTip.transform.position - mBarrelLoc.transform.position);
+                shotDir = (mBarrelTip.transform.position - mBarrelLoc.transform.position);
             }
             else {
-                target2 = target.transform.position - mAmmoLoc.transform.position;
+                shotDir = target.transform.position - mAmmoLoc.transform.position;
             }
             if (objectInstance != null) {
-                objectInstance.velocity = target2.normalized * BulletSpeed;
+                objectInstance.velocity = shotDir.normalized * BulletSpeed;
                 if (gameObject.tag.Equals("Friendly")) {
                     // Friendly shots get a random speed spread of -10% to +30%.
                     objectInstance.velocity *= UnityEngine.Random.Range(0.9f, 1.3f);
@@ -583,8 +583,7 @@ public class MoveTank : MonoBehaviour {
             // Hide one of the Missile_N child meshes per launch to show the rack emptying. When
             // none are left, launches continue without a visible change.
             if (mMissileList.Count > 0) {
-                GameObject missileGo = mMissileList[0];
-                missileGo.SetActive(false);
+                mMissileList[0].SetActive(false);
                 mMissileList.RemoveAt(0);
             }
         }
@@ -975,7 +974,7 @@ public class MoveTank : MonoBehaviour {
         }
 
         // Depth comes from mZLoc, which SetZLocation can change while the unit is moving.
-        mLocalPos.z = (float)mZLoc;
+        mLocalPos.z = mZLoc;
         transform.position = mLocalPos;
 
         // Re-aligning to the terrain normal is done every fifth frame only.
@@ -986,17 +985,17 @@ public class MoveTank : MonoBehaviour {
 
     private GameObject FindTarget() {
         if (targetGround) {
-            GameObject[] friendlies = null;
+            GameObject[] opponents = null;
             if (gameObject.tag.Equals("Friendly")) {
-                friendlies = GameObject.FindGameObjectsWithTag("Enemy");
+                opponents = GameObject.FindGameObjectsWithTag("Enemy");
             }
             else {
-                friendlies = GameObject.FindGameObjectsWithTag("Friendly");
+                opponents = GameObject.FindGameObjectsWithTag("Friendly");
             }
             GameObject closest = null;
             float dist = Mathf.Infinity;
             Vector3 position = transform.position;
-            foreach (GameObject go in friendlies) {
+            foreach (GameObject go in opponents) {
                 // When base targeting is on, TheBase wins over any closer unit as soon as the loop
                 // reaches it.
                 if (go.name.Equals("TheBase") && targetBase) {

@@ -61,14 +61,14 @@ public class ObjectPool
 
         // New clones start inactive at the origin, so they count as free until GetObject activates
         // them.
-        GameObject tmp = (GameObject)GameObject.Instantiate(go, Vector3.zero, Quaternion.identity);
-        tmp.SetActive(false);
-        pooledObjects.Add(tmp);
+        GameObject clone = GameObject.Instantiate(go, Vector3.zero, Quaternion.identity);
+        clone.SetActive(false);
+        pooledObjects.Add(clone);
         if (parentT != null)
         {
-            tmp.transform.parent = parentT;
+            clone.transform.parent = parentT;
         }
 
-        return tmp;
+        return clone;
     }
 }

@@ -49,8 +49,7 @@ public class ObjectPoolManager : MonoBehaviour
     {
         // This throws KeyNotFoundException when no pool exists for objName, so check HasObject
         // first.
-        GameObject go = objectPools[objName].GetObject();
-        return go;
+        return objectPools[objName].GetObject();
     }
 
     public void ReturnToPool(GameObject go, float secs)

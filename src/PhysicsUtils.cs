@@ -18,10 +18,9 @@ public class PhysicsUtils
         return newVelocity;
     }
 
-    public static void GetBombImpactPoint(Vector3 dropPoint, Vector3 vel, float drag, out Vector3? impactPt, bool color = false)
+    public static void GetBombImpactPoint(Vector3 dropPoint, Vector3 vel, float drag, out Vector3? impactPt, bool drawPath = false)
     {
-        Vector3 lastStepPoint = dropPoint;
-        Vector3 stepStartPoint = lastStepPoint;
+        Vector3 stepStartPoint = dropPoint;
         Vector3 currVelocity = vel;
 
         impactPt = null;
@@ -40,7 +39,7 @@ public class PhysicsUtils
             {
                 impactPt = rayHit.point;
 
-                if (color)
+                if (drawPath)
                 {
                     Debug.DrawLine(stepStartPoint, impactPt.Value, Color.red, 3);
                 }
@@ -48,7 +47,7 @@ public class PhysicsUtils
             }
             else
             {
-                if (color)
+                if (drawPath)
                 {
                     Debug.DrawLine(stepStartPoint, stepEndPoint, Color.yellow, 3);
                 }
@@ -70,9 +69,7 @@ public class PhysicsUtils
 
         // Uses the x distance only and ignores drag. A drop from 20 m with zero vertical speed
         // takes about 2.02 s, so a 100 m gap needs about 49.5 m/s.
-        float v = Mathf.Abs(end.x - start.x) / timeToImpact;
-
-        return v;
+        return Mathf.Abs(end.x - start.x) / timeToImpact;
     }
 
     public static System.DateTime GetPacificTime()

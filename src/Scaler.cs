@@ -17,7 +17,7 @@ public class Scaler
 	private float OutMid;
 	private float OutMax;
 	private Type mType;
-	private float mTemp1;
+	private float mInvInRange;
 	private float A;
 	private float B;
 	private float C;
@@ -29,7 +29,7 @@ public class Scaler
 		InMax = in_max;
 		OutMin = out_min;
 		OutMax = out_max;
-		mTemp1 = 1.0f / (in_max - in_min);
+		mInvInRange = 1.0f / (in_max - in_min);
 	}
 
 	/// <summary>
@@ -45,7 +45,7 @@ public class Scaler
 		OutMid = out_mid;
 		OutMax = out_max;		
 		// An equal in_min and in_max divides by zero here.
-		mTemp1 = 1.0f / (in_max - in_min);
+		mInvInRange = 1.0f / (in_max - in_min);
 		A = (OutMin * OutMax - OutMid*OutMid)/(OutMin-2*OutMid+OutMax);
 		B = (OutMid - OutMin) * (OutMid - OutMin) /(OutMin - 2*OutMid + OutMax);
 		C = 2 * Mathf.Log((OutMax - OutMid)/(OutMid - OutMin));
@@ -55,7 +55,7 @@ public class Scaler
 	{
 		// Input and output are both clamped, so values outside the range stick to the ends.
 		inp = Mathf.Clamp(inp, InMin, InMax);
-		float x = (inp - InMin) * mTemp1;
+		float x = (inp - InMin) * mInvInRange;
 		float outt = A + B * Mathf.Exp(C*x);
 		return Mathf.Clamp(outt, OutMin, OutMax);
 	}
@@ -63,7 +63,7 @@ public class Scaler
 	public float LinScale(float inp)
 	{
 		inp = Mathf.Clamp(inp, InMin, InMax);
-		float x = (inp - InMin) * mTemp1;
+		float x = (inp - InMin) * mInvInRange;
 		float y = OutMin + x * (OutMax - OutMin);
 		return Mathf.Clamp(y, OutMin, OutMax);
 	}

@@ -210,13 +210,13 @@ public class SceneHelper : MonoBehaviour {
 
             StartCoroutine( UpdateCASIndicator( numLeft, numRight ) );
 
-            StartCoroutine( PlayGarbedAudio( numJetNearFriendlies ) );
+            StartCoroutine( PlayGarbledAudio( numJetNearFriendlies ) );
 
             yield return new WaitForSeconds( mWaitTime );
         }
     }
 
-    IEnumerator PlayGarbedAudio(int num) {
+    IEnumerator PlayGarbledAudio(int num) {
 
         if( num > 0 ) {
             mGarbledStart = Time.time;
@@ -270,7 +270,7 @@ public class SceneHelper : MonoBehaviour {
 
             i += incr;
 
-            scale = 1 + ((float)i)*1.3f/100f;
+            scale = 1 + i*1.3f/100f;
 
             if( tb != null ) {
                 tb.transform.localScale = mTargetOrigScale * scale;
@@ -909,11 +909,11 @@ public class SceneHelper : MonoBehaviour {
 
         Vector3 pos = ago.GetPos();
 
-        ActiveGo tmpGo = ago.GetOvertakeGo();
-        if( tmpGo != null && tmpGo.GetGo() != null ) {
+        ActiveGo overtakeGo = ago.GetOvertakeGo();
+        if( overtakeGo != null && overtakeGo.GetGo() != null ) {
             // The overtaker holds its lane until it is half mCheckDist (10 units) past the slower
             // vehicle.
-            if( tmpGo.GetX() - pos.x < .5f * mCheckDist ) {
+            if( overtakeGo.GetX() - pos.x < .5f * mCheckDist ) {
                 return; // not overtake car ahead yet
             }
             ago.SetOvertaking( null );

@@ -88,8 +88,8 @@ public class SceneLoader : MonoBehaviour {
         }
 
         MouseController.Init();
-        mHudController = FindObjectOfType<HudController>() as HudController;
-        mSceneHelper = FindObjectOfType<SceneHelper>() as SceneHelper;
+        mHudController = FindObjectOfType<HudController>();
+        mSceneHelper = FindObjectOfType<SceneHelper>();
         if (GameSettings.IsHighQuality())
         {
             // The fog effect is turned on only at high quality and only if the main camera carries
@@ -219,7 +219,7 @@ public class SceneLoader : MonoBehaviour {
         Vector3 v3 = _aircraft.gameObject.transform.position;
         // At x of -1000 or more the spawn lands within 200 units either side of the plane. Further
         // left it always lands 100 to 199 units to the right.
-        if (v3.x >= 0 - 1000)
+        if (v3.x >= -1000)
         {
             v3.x += Random.Range(-200f, 200f);
         }
@@ -601,8 +601,7 @@ public class SceneLoader : MonoBehaviour {
                     if (touch.fingerId == mRightTouchFinger)
                     {
                         Vector3 v3 = new Vector3(pos.x, pos.y, 0);
-                        Vector3 t3 = Utils._ScreenToWorld(v3);
-                        _aircraft.StartSlerping(t3);
+                        _aircraft.StartSlerping(Utils._ScreenToWorld(v3));
                     }
                 }
                 if (touch.phase == TouchPhase.Ended)
@@ -613,9 +612,9 @@ public class SceneLoader : MonoBehaviour {
         }
     }
 
-    private float mFourthKey = 2;
+    private float mFullTurnTime = 2;
     /// <summary>
-    /// Held time ramps the turn from -0.05 at the press to -1 at mFourthKey seconds, and it stays
+    /// Held time ramps the turn from -0.05 at the press to -1 at mFullTurnTime seconds, and it stays
     /// at -1 after that. Held for 1 second: -0.05 - 1 * 0.95 / 2 = -0.525. The swap option and the
     /// down key each flip the sign.
     /// </summary>
@@ -624,9 +623,9 @@ public class SceneLoader : MonoBehaviour {
         float angle = -1;
         float downTime = Time.time - mKeyDownTime;
 
-        if (downTime < mFourthKey)
+        if (downTime < mFullTurnTime)
         {
-            angle = -0.05f - downTime * 0.95f/ mFourthKey;
+            angle = -0.05f - downTime * 0.95f/ mFullTurnTime;
         }
         if (OptionsControl.IsSwapUpDownKeys())
         {
@@ -659,8 +658,7 @@ public class SceneLoader : MonoBehaviour {
         }
         if (Input.GetMouseButtonDown(0))
         {
-            Vector3 pos =  Input.mousePosition;
-            return IsMouseOverScreen(pos);
+            return IsMouseOverScreen(Input.mousePosition);
         }
         return false;
     }
@@ -673,7 +671,7 @@ public class SceneLoader : MonoBehaviour {
         {
             return false;
         }
-        RectTransform rectTransform = _resumeScenePanel.GetComponent<RectTransform>() as RectTransform;
+        RectTransform rectTransform = _resumeScenePanel.GetComponent<RectTransform>();
         if (rectTransform)
         {
             Rect r = Utils.GetWorldRect(rectTransform);
@@ -700,7 +698,7 @@ public class SceneLoader : MonoBehaviour {
         PointerEventData pointer = new PointerEventData(EventSystem.current);
         pointer.position = mpos;
 
-        GraphicRaycaster raycaster = _canvas.gameObject.GetComponent<GraphicRaycaster>() as GraphicRaycaster;
+        GraphicRaycaster raycaster = _canvas.gameObject.GetComponent<GraphicRaycaster>();
         List<RaycastResult> results = new List<RaycastResult>();
         raycaster.Raycast(pointer, results);
 
@@ -723,9 +721,7 @@ public class SceneLoader : MonoBehaviour {
 
 	public void ReplayScene()
     {
-        GameObject goMc = _follow.gameObject;
-        Camera goCam = goMc.GetComponent<Camera>();
-        goCam.enabled = true;
+        _follow.gameObject.GetComponent<Camera>().enabled = true;
 
         ShowAd();
         unPauseTime = Time.time;
@@ -1284,8 +1280,7 @@ public class SceneLoader : MonoBehaviour {
             {
                 mt.stopAt = stopAt;
             }
-            Vector3 vloc = Utils._StringToVector(loc);
-            goE.transform.position = vloc;
+            goE.transform.position = Utils._StringToVector(loc);
             goE.transform.rotation = Utils._StringToQuaternion(rot);
             goE.transform.localScale *= mScaleFactor;
            
@@ -1600,7 +1595,7 @@ public class SceneLoader : MonoBehaviour {
     /// </summary>
     public GameObject InstantiateGo(GameObject d, Vector3 pos, Quaternion q)
     {
-        GameObject goLoc = (GameObject)Instantiate(d, pos, q);
+        GameObject goLoc = Instantiate(d, pos, q);
         AddObject(goLoc);
         return goLoc;
     }

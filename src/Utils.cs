@@ -21,15 +21,13 @@ public static class Utils
     // depth 10. The caller's z is always overwritten.
     float pos_z = (Camera.main.transform.position.z);
     screenPos.z = -pos_z;
-    Vector3 worldPos = Camera.main.ScreenToWorldPoint (screenPos);   
-    return worldPos;
+    return Camera.main.ScreenToWorldPoint (screenPos);
   }
 
   public static Vector3 _GetScreenLL(){
     float pos_z = (Camera.main.transform.position.z);
     Vector3 screenPos = new Vector3(0.0F, 0.0F, -pos_z);
-    Vector3 worldPos = Camera.main.ScreenToWorldPoint (screenPos); 
-    return worldPos;
+    return Camera.main.ScreenToWorldPoint (screenPos);
   }
 
   public static Vector3 _GetScreenUR(){
@@ -192,9 +190,7 @@ public static class Utils
       corners[i] = screenCoord;
     }
 
-    Rect screenRect = Rect.MinMaxRect(xMin, yMin, xMax, yMax);
-
-    return screenRect;
+    return Rect.MinMaxRect(xMin, yMin, xMax, yMax);
   }
 
   // Get signed angle between other and obj
@@ -207,8 +203,7 @@ public static class Utils
     // The offset is expressed in obj's local axes, and Atan2 measures it from obj's local +x
     // in its x-y plane, within [-180, 180] degrees.
     delta = obj.InverseTransformDirection (delta);
-    float angle = Mathf.Atan2(delta.y,delta.x)*Mathf.Rad2Deg; // in Degrees
-    return angle;
+    return Mathf.Atan2(delta.y,delta.x)*Mathf.Rad2Deg; // in Degrees
   }
 
   // For inactive objects, we go overboard
@@ -256,13 +251,13 @@ public static class Utils
   // Detach the object and destroy after a delay
   public static void DetachAndDestroyChild(GameObject go, string child, float delay)
   {
-    GameObject gun = GetChildGameObject (go, child);
-    if (gun == null)
+    GameObject childGo = GetChildGameObject (go, child);
+    if (childGo == null)
       return;
     // Setting parent to null keeps the world position, and the child is no longer destroyed along
     // with its former parent.
-    gun.transform.parent = null; // detach
-    GameObject.Destroy (gun, delay);
+    childGo.transform.parent = null; // detach
+    GameObject.Destroy (childGo, delay);
   }
 
   // Return the angle in the range (-180,180)
@@ -302,19 +297,19 @@ public static class Utils
     float sqrDist = 0.0f;
     foreach (GameObject go in tagged) {
       Vector3 diff = go.transform.position - pos;
-      float tmp = diff.sqrMagnitude;
-      if (tmp > sqrDist) {
+      float goSqrDist = diff.sqrMagnitude;
+      if (goSqrDist > sqrDist) {
         far = go;
-        sqrDist = tmp;
+        sqrDist = goSqrDist;
       }
     }
     return far;
   }
 
   public static Scene GetDailyScene(){
-    SceneContainer tmp = LoadData.inst.GetDailyScene();
-    if (tmp != null)
-      return tmp.Scenes[0];
+    SceneContainer dailyContainer = LoadData.inst.GetDailyScene();
+    if (dailyContainer != null)
+      return dailyContainer.Scenes[0];
     // Falls back to previous mission 0 when no daily scene is loaded.
     return PrevMissionManager.inst.GetMission(0);
   }
@@ -618,8 +613,7 @@ public static class Utils
     float minPitch = 0.95f;
     float maxPitch = 1.05f;
     // The float overload includes both bounds.
-    float pitch = UnityEngine.Random.Range(minPitch,maxPitch);
-    fxSource.pitch = pitch;
+    fxSource.pitch = UnityEngine.Random.Range(minPitch,maxPitch);
 
     fxSource.clip = clips [idx];
     fxSource.Play ();
@@ -730,8 +724,7 @@ public static class Utils
     if (h < 0.0F || b < 0.0F)
       return -1.0F;
     float a = Mathf.Sqrt(b * b + 16.0F * h * h);
-    float ret = 0.50F * a + (b * b / (8.0F * h)) * Mathf.Log((4.0F * h + a) / b);
-    return ret;
+    return 0.50F * a + (b * b / (8.0F * h)) * Mathf.Log((4.0F * h + a) / b);
   }
 
   /// <summary>
