@@ -64,12 +64,12 @@ public class LeaderboardManager : MonoBehaviour
         if (scoreList.Count == 0)
             UpdatePlayerCell("Be the first...", "", false);
         // The first score reuses the prefab cell; every later score gets a cloned cell.
-        bool firstPlayer = false;
+        bool firstCellUsed = false;
         foreach (AGSScore score in scoreList)
         {
-            UpdatePlayerCell(score.player.alias, score.scoreString, firstPlayer);
-            if (!firstPlayer)
-                firstPlayer = true;
+            UpdatePlayerCell(score.player.alias, score.scoreString, firstCellUsed);
+            if (!firstCellUsed)
+                firstCellUsed = true;
         }
     }
 
@@ -80,12 +80,12 @@ public class LeaderboardManager : MonoBehaviour
             // The placeholder is written first and then overwritten by the first score, so it
             // shows only when the list is empty.
             UpdatePlayerCell("Be the first...", "", false);
-            bool firstPlayer = false;
+            bool firstCellUsed = false;
             foreach (AGSScore score in response.scores)
             {
-                UpdatePlayerCell(score.player.alias, score.scoreString, firstPlayer);
-                if (!firstPlayer)
-                    firstPlayer = true;
+                UpdatePlayerCell(score.player.alias, score.scoreString, firstCellUsed);
+                if (!firstCellUsed)
+                    firstCellUsed = true;
             }
         }
         else
@@ -117,7 +117,7 @@ public class LeaderboardManager : MonoBehaviour
             // load the user profiles
             UnityEngine.Social.LoadUsers(uids.ToArray(), (users) =>
             {
-                bool firstPlayer = false;
+                bool firstCellUsed = false;
                 // iterate through the score list and
                 // find the matching user in the user list
                 foreach (IScore score in data.Scores)
@@ -127,9 +127,9 @@ public class LeaderboardManager : MonoBehaviour
                     IUserProfile user = FindUser(users, score.userID);
                     if (user == null)
                         continue;
-                    UpdatePlayerCell(user.userName, score.value.ToString(), firstPlayer);
-                    if (!firstPlayer)
-                        firstPlayer = true;
+                    UpdatePlayerCell(user.userName, score.value.ToString(), firstCellUsed);
+                    if (!firstCellUsed)
+                        firstCellUsed = true;
                 }
             });
         });
@@ -152,21 +152,21 @@ public class LeaderboardManager : MonoBehaviour
     /// </summary>
     void UpdatePlayerCell(string playerName, string playerScore, bool duplicate)
     {
-        GameObject newPlayerPanel = _PlayerCellPrefab;
-        if (newPlayerPanel != null && duplicate)
+        GameObject playerCell = _PlayerCellPrefab;
+        if (playerCell != null && duplicate)
         {
-            newPlayerPanel = GameObject.Instantiate(_PlayerCellPrefab) as GameObject;
-            newPlayerPanel.transform.SetParent(_PlayerPanel.transform, false);
+            playerCell = GameObject.Instantiate(_PlayerCellPrefab);
+            playerCell.transform.SetParent(_PlayerPanel.transform, false);
         }
-        if (newPlayerPanel != null)
+        if (playerCell != null)
         {
             // The cell must have children named "PlayerName" and "PlayerScore" with Text
             // components.
-            GameObject name = Utils.GetChildGameObject(newPlayerPanel, "PlayerName");
+            GameObject name = Utils.GetChildGameObject(playerCell, "PlayerName");
             UnityEngine.UI.Text nameText = name.GetComponent<UnityEngine.UI.Text>() ;
             nameText.text = playerName;
 
-            GameObject score = Utils.GetChildGameObject(newPlayerPanel, "PlayerScore");
+            GameObject score = Utils.GetChildGameObject(playerCell, "PlayerScore");
             UnityEngine.UI.Text scoreText = score.GetComponent<UnityEngine.UI.Text>();
             scoreText.text = playerScore;
         }
@@ -177,12 +177,12 @@ public class LeaderboardManager : MonoBehaviour
         List<DailyScore> scoreList = DailyPlayerManager.inst.GetDailyPlayers();
         if (scoreList.Count == 0)
             UpdatePlayerCell("Play to get score...", "", false);
-        bool firstPlayer = false;
+        bool firstCellUsed = false;
         foreach (DailyScore score in scoreList)
         {
-            UpdatePlayerCell(score.name, score.score.ToString(), firstPlayer);
-            if (!firstPlayer)
-                firstPlayer = true;
+            UpdatePlayerCell(score.name, score.score.ToString(), firstCellUsed);
+            if (!firstCellUsed)
+                firstCellUsed = true;
         }
 
     }

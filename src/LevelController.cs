@@ -38,17 +38,17 @@ public class LevelController : MonoBehaviour {
         while (true)
         {
             float rand = UnityEngine.Random.value;
-            string txt1 = "Transmitting";
+            string status = "Transmitting";
 
             // Roughly 20% Receiving, 10% Buffering, the rest Transmitting; exactly 0.2 falls to
             // Transmitting.
             if (rand < 0.2)
             {
-                txt1 = "Receiving";
+                status = "Receiving";
             }
             else if (rand > 0.2 && rand < 0.3)
             {
-                txt1 = "Buffering";
+                status = "Buffering";
             }
 
             // Each status word animates its dots twice before a new word is picked; at 0.2 s that
@@ -56,14 +56,11 @@ public class LevelController : MonoBehaviour {
             for (int i = 0; i < 2; i++)
             {
                 yield return new WaitForSeconds(secs);
-                string txt2 = txt1 + ".  ";
-                droneStatusTxt.text = txt2;
+                droneStatusTxt.text = status + ".  ";
                 yield return new WaitForSeconds(secs);
-                txt2 = txt1 + ".. ";
-                droneStatusTxt.text = txt2;
+                droneStatusTxt.text = status + ".. ";
                 yield return new WaitForSeconds(secs);
-                txt2 = txt1 + "...";
-                droneStatusTxt.text = txt2;
+                droneStatusTxt.text = status + "...";
                 yield return new WaitForSeconds(secs);
             }
         }

@@ -129,13 +129,13 @@ public class LoadData : MonoBehaviour
         if (mTutorials == null)
         {
             // Load in main game files tutorial
-            TextAsset xmlTutorialAsset = (TextAsset)Resources.Load("json/tutorials", typeof(TextAsset));
-            mTutorials = SceneContainer.CreateFromJSON(xmlTutorialAsset.text);
+            TextAsset jsonAsset = (TextAsset)Resources.Load("json/tutorials", typeof(TextAsset));
+            mTutorials = SceneContainer.CreateFromJSON(jsonAsset.text);
             // Load in Aircraft files
-            xmlTutorialAsset = (TextAsset)Resources.Load("json/Aircraft", typeof(TextAsset));
-            if (xmlTutorialAsset != null)
+            jsonAsset = (TextAsset)Resources.Load("json/Aircraft", typeof(TextAsset));
+            if (jsonAsset != null)
             {
-                mAircraftContainer = AircraftContainer.CreateFromJSON(xmlTutorialAsset.text);
+                mAircraftContainer = AircraftContainer.CreateFromJSON(jsonAsset.text);
             }
         }
 
@@ -173,11 +173,11 @@ public class LoadData : MonoBehaviour
             return null;
         }
 
-        foreach (AircraftNews newsiten in mTickerContainer.NewsArray)
+        foreach (AircraftNews newsItem in mTickerContainer.NewsArray)
         {
-            if (newsiten.Name.Equals(aircraft))
+            if (newsItem.Name.Equals(aircraft))
             {
-                news = newsiten;
+                news = newsItem;
                 break;
             }
         }

@@ -16,8 +16,8 @@ public class LoadXML : MonoBehaviour
     void Awake()
     {
         // Load in main game files
-        TextAsset xmlTutorialAsset = (TextAsset)Resources.Load("json/tutorials", typeof(TextAsset));
-        _tutorials = SceneContainer.CreateFromJSON(xmlTutorialAsset.text);
+        TextAsset tutorialAsset = (TextAsset)Resources.Load("json/tutorials", typeof(TextAsset));
+        _tutorials = SceneContainer.CreateFromJSON(tutorialAsset.text);
     }
 
     IEnumerator Start()

@@ -96,8 +96,7 @@ public class MissionInfo : MonoBehaviour {
       if(s.Objective != null)
         _MissionObjective.text = s.Objective;
 
-      Sprite tod = OldMissionsController.getTODSprite(mScene.SkySetting);
-      _tod.sprite = tod;
+      _tod.sprite = OldMissionsController.getTODSprite(mScene.SkySetting);
 
       if(!isSceneOnly) {
         if(s.Aircraft == Utils.ov10Str) {
@@ -127,14 +126,14 @@ public class MissionInfo : MonoBehaviour {
       
       // The first untyped object reuses the prefab cell in place; each later one clones the prefab
       // into the panel.
-      bool first = false;
+      bool prefabCellUsed = false;
       GameObject baseCell = _EnemyCellPrefab;
       
       foreach(SceneObject obj in s.SceneObjects) {
         // Only objects with an empty Type are listed as enemies.
         if(obj.Type == null || obj.Type.Equals(string.Empty)) {
-          if(first) {
-            baseCell = (GameObject)GameObject.Instantiate(_EnemyCellPrefab);
+          if(prefabCellUsed) {
+            baseCell = GameObject.Instantiate(_EnemyCellPrefab);
             baseCell.transform.SetParent(_EnemyPanel.transform, false);
           }
           
@@ -156,8 +155,8 @@ public class MissionInfo : MonoBehaviour {
           Image enemyIconImg = enemyIcon.GetComponent<Image>();
           enemyIconImg.sprite = getEnemySprite(obj.Prefab);
           
-          if(!first) {
-            first = true;
+          if(!prefabCellUsed) {
+            prefabCellUsed = true;
           }
         }
       }
@@ -240,8 +239,7 @@ public class MissionInfo : MonoBehaviour {
     } else if(prefab.EndsWith("Waypoint")) {
       name="data/Icon_Waypoint";
     }
-    Sprite s = Resources.Load<Sprite>(name);
-    return s;
+    return Resources.Load<Sprite>(name);
   }
   
   public static bool IsDailyMission() {

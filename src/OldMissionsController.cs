@@ -44,10 +44,10 @@ public class OldMissionsController : MonoBehaviour
     {
         _pmDropDown.options.Clear();
 
-        foreach (PrevMissionMeta thm in PrevMissionManager.inst.GetPrevMissionMeta())
+        foreach (PrevMissionMeta meta in PrevMissionManager.inst.GetPrevMissionMeta())
         {
             Dropdown.OptionData newOption = new Dropdown.OptionData();
-            newOption.text = thm.Month;
+            newOption.text = meta.Month;
             _pmDropDown.options.Add(newOption);
         }
 
@@ -81,12 +81,12 @@ public class OldMissionsController : MonoBehaviour
         GameObject goCell = mCellArray[0];
         for (int i = 0; i < num; i ++)
         {
-            PrevMissionMetaFile premf = PrevMissionManager.inst.GetPrevMissionMetaFile(key, i);
+            PrevMissionMetaFile metaFile = PrevMissionManager.inst.GetPrevMissionMetaFile(key, i);
             if (i >= mNumCells)
             {
                 // Passing false to SetParent keeps the template's local layout values instead of
                 // its world position.
-                goCell = (GameObject)GameObject.Instantiate(_MissionCell);
+                goCell = GameObject.Instantiate(_MissionCell);
                 goCell.transform.SetParent(_MissionPanel.transform, false);
                 mCellArray[i] = goCell;
                 mNumCells++;
@@ -99,21 +99,21 @@ public class OldMissionsController : MonoBehaviour
 
             GameObject go = Utils.GetChildGameObject(goCell, "MissionDesc");
             Text txt = go.GetComponent<Text>();
-            txt.text = premf.Objective;
+            txt.text = metaFile.Objective;
 
             go = Utils.GetChildGameObject(goCell, "MissionDate");
             txt = go.GetComponent<Text>();
-            txt.text = premf.id;
+            txt.text = metaFile.id;
 
             go = Utils.GetChildGameObject(goCell, "MissionAircraft");
             Image img = go.GetComponent<Image>();
-            img.sprite = getAircraftSprite(premf.Aircraft);
+            img.sprite = getAircraftSprite(metaFile.Aircraft);
 
             go = Utils.GetChildGameObject(goCell, "tod_icon");
             img = go.GetComponent<Image>();
-            img.sprite = getTODSprite(premf.SkySetting);
+            img.sprite = getTODSprite(metaFile.SkySetting);
 
-            int stars = DailyPlayerManager.inst.GetStars(premf.UID);
+            int stars = DailyPlayerManager.inst.GetStars(metaFile.UID);
             // The first `stars` icons turn yellow and the rest grey. For example, 2 stars gives
             // yellow, yellow, grey.
             for (int j = 0; j < 3; j ++)

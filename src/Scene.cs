@@ -102,8 +102,8 @@ public class Scene
 	/// </summary>
 	public int GetNumStars(int score) {
 		int maxScore = GetMaxScore();
-		if (score > Mathf.RoundToInt( (float)maxScore * 0.85f)) return 3;
-		if (score > Mathf.RoundToInt( (float)maxScore * 0.7f)) return 2;
+		if (score > Mathf.RoundToInt( maxScore * 0.85f)) return 3;
+		if (score > Mathf.RoundToInt( maxScore * 0.7f)) return 2;
 		if (score > 0) return 1;
 		return 0;
 	}

@@ -17,7 +17,7 @@ public class UpgradeController : MonoBehaviour {
 
     //We need 5 items to handle the special case of selling more than 4 items at a time.
     void Awake () {
-        GameObject pp = Utils.GetChildGameObject (this.gameObject, "PromoBanner");
+        GameObject parent = Utils.GetChildGameObject (this.gameObject, "PromoBanner");
         mBanners = new GameObject [mNumCarouselItems];
         mCarousel = new GameObject[mNumCarouselItems];
         mItemCostArray = new Text [mNumCarouselItems];
@@ -27,20 +27,20 @@ public class UpgradeController : MonoBehaviour {
         // PromoBanner, stored at index i-1.
         for(int i = 1; i <= mNumCarouselItems; i++){
             string path = "Image" + i.ToString ("D") ;
-            mBanners [i-1] = Utils.GetChildGameObject (pp, path);
+            mBanners [i-1] = Utils.GetChildGameObject (parent, path);
 
             path = "Outer" + i.ToString ("D");
-            GameObject outer = Utils.GetChildGameObject (pp, path);
+            GameObject outer = Utils.GetChildGameObject (parent, path);
             mCarousel [i-1] = Utils.GetChildGameObject (outer, "Inner");
         }
 
         // Expects Upgrade1..Upgrade5, each with UpgradePrice and UpgradeButton/Text.
         for(int i = 1; i <= mNumCarouselItems; i++){
             string path = "Upgrade" + i.ToString ("D");
-            pp =  Utils.GetChildGameObject (this.gameObject, path);
-            mItemCostArray[i-1] = Utils.GetChildTextObject (pp, "UpgradePrice");
-            pp = Utils.GetChildGameObject (pp, "UpgradeButton");
-            mBuyTextArray [i-1] = Utils.GetChildTextObject (pp, "Text");
+            parent =  Utils.GetChildGameObject (this.gameObject, path);
+            mItemCostArray[i-1] = Utils.GetChildTextObject (parent, "UpgradePrice");
+            parent = Utils.GetChildGameObject (parent, "UpgradeButton");
+            mBuyTextArray [i-1] = Utils.GetChildTextObject (parent, "Text");
         }
     }
     // Update is called once per frame

@@ -22,10 +22,10 @@ public class fpsHUD : MonoBehaviour {
     style.fontSize = h * 3 / 100;
     style.normal.textColor = Color.white;
 
-    // Despite its name, fps holds milliseconds per frame; 16.7 ms corresponds to 60 fps.
-    float fps = deltaTime * 1000.0f;
-    float fps2 = 1.0f/deltaTime;
-    string text = string.Format("{0:0.0} ms ({1:0.} fps)", fps, fps2);
+    // msec holds milliseconds per frame; 16.7 ms corresponds to 60 fps.
+    float msec = deltaTime * 1000.0f;
+    float fps = 1.0f/deltaTime;
+    string text = string.Format("{0:0.0} ms ({1:0.} fps)", msec, fps);
     GUI.Label(rect, text, style);
   }
 }
