@@ -765,7 +765,7 @@ public class MoveTank : MonoBehaviour {
         // Health at or below zero only destroys the unit when a Detonator is assigned. Otherwise
         // the unit stays alive with negative health.
         if (mCurHealth <= 0 && this.Detonator != null) {
-            GameObject go = Instantiate(this.Detonator, transform.position, Quaternion.identity) as GameObject;
+            GameObject go = Instantiate(this.Detonator, transform.position, Quaternion.identity);
             if (SceneLoader.inst != null) {
                 SceneLoader.inst.AddObject(go);
             }
@@ -774,7 +774,7 @@ public class MoveTank : MonoBehaviour {
     }
 
     public void DestroyAndExplode() {
-        GameObject go = Instantiate(this.Detonator, transform.position, Quaternion.identity) as GameObject;
+        GameObject go = Instantiate(this.Detonator, transform.position, Quaternion.identity);
         if (SceneLoader.inst != null) {
             SceneLoader.inst.AddObject(go);
         }
@@ -1053,7 +1053,7 @@ public class MoveTank : MonoBehaviour {
             return;
         }
 
-        GameObject go = GameObject.Instantiate(smokepuffObject.gameObject) as GameObject;
+        GameObject go = GameObject.Instantiate(smokepuffObject.gameObject);
         if (go != null) {
             // Requires an AmmoLoc child whenever smokepuffObject is set.
             go.transform.parent = mAmmoLoc.transform;
