@@ -12,7 +12,6 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public abstract void RemoveAllListeners();
         // Instantiate copies the listeners the scene wired, as the engine copies persistent calls.
         internal abstract UnityEventBase CloneWithListeners();
     }
@@ -22,8 +21,6 @@ namespace UnityEngine.Events
         List<UnityAction> mCalls = new List<UnityAction>();
 
         public void AddListener(UnityAction call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction call) { mCalls.Remove(call); }
-        public override void RemoveAllListeners() { mCalls.Clear(); }
         public void Invoke()
         {
             foreach (UnityAction a in mCalls.ToArray())
@@ -42,8 +39,6 @@ namespace UnityEngine.Events
         List<UnityAction<T0>> mCalls = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { mCalls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { mCalls.Remove(call); }
-        public override void RemoveAllListeners() { mCalls.Clear(); }
         public void Invoke(T0 arg0)
         {
             foreach (UnityAction<T0> a in mCalls.ToArray())
@@ -77,7 +72,6 @@ namespace UnityEngine.EventSystems
 
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
-        public int pointerId { get; set; }
     }
 
     public struct RaycastResult
@@ -89,7 +83,6 @@ namespace UnityEngine.EventSystems
         public int depth;
         public Vector3 worldPosition;
         public Vector2 screenPosition;
-        public bool isValid { get { return module != null && gameObject != null; } }
     }
 
     public abstract class BaseRaycaster : UIBehaviour

@@ -23,7 +23,6 @@ namespace UnityEngine
     public class GUIStyleState
     {
         public Color textColor { get; set; } = Color.black;
-        public Texture2D background { get; set; }
     }
 
     public class GUIStyle
@@ -104,8 +103,6 @@ namespace UnityEngine
 
     public class GUILayout
     {
-        public static GUILayoutOption Width(float width) { return new GUILayoutOption(); }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
         public static void Label(string text, params GUILayoutOption[] options) { GUI.Record(text); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GUI.Record(text); }
         public static bool Button(string text, params GUILayoutOption[] options) { return GUI.Pressed(text); }

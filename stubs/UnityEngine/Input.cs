@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public bool enabled { get; set; }
         public Quaternion attitude { get { return mAttitude; } }
-        public Vector3 rotationRate { get { return Vector3.zero; } }
     }
 
     public static class Input
@@ -49,8 +48,6 @@ namespace UnityEngine
         static Gyroscope sGyro = new Gyroscope();
 
         public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
 
         internal static void Reset()
         {
@@ -157,32 +154,22 @@ namespace UnityEngine
             throw new ArgumentException("Input Key named: " + name + " is unknown");
         }
 
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
         public static Vector3 mousePosition { get { return sMousePosition; } }
 
         public static int touchCount { get { return sTouching ? 1 : 0; } }
         public static Touch[] touches { get { return sTouching ? new Touch[] { sTouch } : new Touch[0]; } }
-        public static Touch GetTouch(int index)
-        {
-            if (!sTouching || index != 0)
-                throw new ArgumentException("Index out of bounds.");
-            return sTouch;
-        }
 
         public static float GetAxis(string axisName)
         {
             float v;
             return sAxes.TryGetValue(axisName, out v) ? v : 0f;
         }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
         public static Vector3 acceleration { get { return sAcceleration; } }
         public static Gyroscope gyro { get { return sGyro; } }
     }
 
-    public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
 
     public static class Screen
     {
@@ -199,13 +186,11 @@ namespace UnityEngine
         public static int height { get { return sHeight; } }
         // Unknown here, as on a device that doesn't report it.
         public static float dpi { get { return 0f; } }
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
     }
 
     public sealed class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public float depth;
 
@@ -226,8 +211,6 @@ namespace UnityEngine
             }
         }
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public int pixelWidth { get { return Screen.width; } }
-        public int pixelHeight { get { return Screen.height; } }
 
         float TanHalf { get { return (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); } }
 
@@ -255,13 +238,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
             return ViewportToWorldPoint(new Vector3(s.x / Screen.width, s.y / Screen.height, s.z));
-        }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-        public Ray ScreenPointToRay(Vector3 s)
-        {
-            Vector3 near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
-            return new Ray(near, near - transform.position);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's audio, particles, renderers, materials, textures, sprites, Animator,
 // Light and RenderSettings. Nothing is drawn or heard: each keeps its state (playing, enabled, parameters).
-// Textures hold real pixels (blank unless set); EncodeToPNG/EncodeToJPG/LoadImage handle real bytes.
+// Textures hold real pixels (blank, or black when read from the screen); EncodeToPNG, EncodeToJPG
+// and LoadImage handle real bytes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,9 +14,6 @@ namespace UnityEngine
     {
         // A placeholder clip: one second of silence.
         public float length { get { return 1f; } }
-        public int frequency { get { return 44100; } }
-        public int channels { get { return 1; } }
-        public int samples { get { return 44100; } }
     }
 
     public class AudioSource : Behaviour
@@ -28,8 +26,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool ignoreListenerVolume { get; set; }
 
         // Playing until the clip's length has passed (scaled by pitch), or forever when looping.
@@ -53,11 +49,6 @@ namespace UnityEngine
             mPlaying = true;
             mPaused = false;
             mStartTime = Time.sTime;
-        }
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            mStartTime += delay;
         }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
@@ -126,49 +117,14 @@ namespace UnityEngine
     public class Renderer : Component
     {
         bool mEnabled = true;
-        Material mMaterial;
 
         public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
-        public Material sharedMaterial { get { return mMaterial; } set { mMaterial = value; } }
-        public Material material
-        {
-            get
-            {
-                if (mMaterial == null)
-                    mMaterial = new Material(Shader.Find("Standard"));
-                return mMaterial;
-            }
-            set { mMaterial = value; }
-        }
-        public Material[] materials { get { return new Material[] { material }; } set { mMaterial = value != null && value.Length > 0 ? value[0] : null; } }
-        public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
-        public bool isVisible { get { return mEnabled && gameObject.activeInHierarchy; } }
     }
-
-    public class MeshRenderer : Renderer { }
-
-    public class SkinnedMeshRenderer : Renderer { }
 
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
-    }
-
-    public class LineRenderer : Renderer
-    {
-        Vector3[] mPositions = new Vector3[2];
-
-        public int positionCount
-        {
-            get { return mPositions.Length; }
-            set { Array.Resize(ref mPositions, Math.Max(0, value)); }
-        }
-        public void SetPosition(int index, Vector3 position) { mPositions[index] = position; }
-        public Vector3 GetPosition(int index) { return mPositions[index]; }
     }
 
     public class Shader : Object
@@ -190,32 +146,10 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        Dictionary<string, Color> mColors = new Dictionary<string, Color>();
-        Dictionary<string, float> mFloats = new Dictionary<string, float>();
-        Dictionary<string, Texture> mTextures = new Dictionary<string, Texture>();
-
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source)
-        {
-            shader = source.shader;
-            name = source.name;
-            mColors = new Dictionary<string, Color>(source.mColors);
-            mFloats = new Dictionary<string, float>(source.mFloats);
-            mTextures = new Dictionary<string, Texture>(source.mTextures);
-        }
 
         public Shader shader { get; set; }
-        public int renderQueue { get; set; } = 2000;
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-
-        public void SetColor(string name, Color value) { mColors[name] = value; }
-        public Color GetColor(string name) { Color c; return mColors.TryGetValue(name, out c) ? c : Color.white; }
-        public void SetFloat(string name, float value) { mFloats[name] = value; }
-        public float GetFloat(string name) { float f; return mFloats.TryGetValue(name, out f) ? f : 0f; }
-        public void SetTexture(string name, Texture value) { mTextures[name] = value; }
-        public Texture GetTexture(string name) { Texture t; return mTextures.TryGetValue(name, out t) ? t : null; }
-        public bool HasProperty(string name) { return mColors.ContainsKey(name) || mFloats.ContainsKey(name) || mTextures.ContainsKey(name); }
+        public Texture mainTexture { get; set; }
     }
 
     public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
@@ -253,12 +187,6 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y) { return Pixels[Mathf.Clamp(y, 0, mHeight - 1) * mWidth + Mathf.Clamp(x, 0, mWidth - 1)]; }
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x >= 0 && y >= 0 && x < mWidth && y < mHeight)
-                Pixels[y * mWidth + x] = color;
-        }
         public void Apply() { }
 
         // Nothing is rendered here: the screen reads as opaque black.
@@ -272,8 +200,7 @@ namespace UnityEngine
         }
 
         public byte[] EncodeToPNG() { return ImageCodec.EncodePng(mWidth, mHeight, Pixels); }
-        public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-        public byte[] EncodeToJPG(int quality) { return ImageCodec.EncodeJpeg(mWidth, mHeight, Pixels); }
+        public byte[] EncodeToJPG() { return ImageCodec.EncodeJpeg(mWidth, mHeight, Pixels); }
 
         // Takes the PNG or JPEG image's size; its pixels are left blank (nothing here draws them).
         public bool LoadImage(byte[] data)
@@ -524,27 +451,15 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int mFullPathHash;
-        internal int mShortNameHash;
-        internal float mNormalizedTime;
 
-        public int fullPathHash { get { return mFullPathHash; } }
         public int nameHash { get { return mFullPathHash; } }
-        public int shortNameHash { get { return mShortNameHash; } }
-        public float normalizedTime { get { return mNormalizedTime; } }
-        public float length { get { return 1f; } }
-        public bool IsName(string name)
-        {
-            int h = Animator.StringToHash(name);
-            return h == mFullPathHash || h == mShortNameHash;
-        }
     }
 
     // No clips run here: the parameters and the current state (set with Play) are kept as they are set.
     public class Animator : Behaviour
     {
-        Dictionary<int, object> mParams = new Dictionary<int, object>();
+        Dictionary<int, int> mParams = new Dictionary<int, int>();
         string mState = "";
-        double mStateStart;
 
         public float speed { get; set; } = 1f;
 
@@ -555,44 +470,22 @@ namespace UnityEngine
             return (int)(ImageCodec.Crc32(b, 0, b.Length) ^ 0xFFFFFFFF);
         }
 
-        public void SetBool(string name, bool value) { mParams[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { mParams[id] = value; }
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-        public bool GetBool(int id) { object v; return mParams.TryGetValue(id, out v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { mParams[StringToHash(name)] = value; }
         public void SetInteger(int id, int value) { mParams[id] = value; }
         public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-        public int GetInteger(int id) { object v; return mParams.TryGetValue(id, out v) && v is int i ? i : 0; }
-        public void SetFloat(string name, float value) { mParams[StringToHash(name)] = value; }
-        public void SetFloat(int id, float value) { mParams[id] = value; }
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-        public float GetFloat(int id) { object v; return mParams.TryGetValue(id, out v) && v is float f ? f : 0f; }
-        public void SetTrigger(string name) { SetBool(name, true); }
-        public void SetTrigger(int id) { SetBool(id, true); }
-        public void ResetTrigger(string name) { SetBool(name, false); }
-        public void ResetTrigger(int id) { SetBool(id, false); }
+        public int GetInteger(int id) { int v; return mParams.TryGetValue(id, out v) ? v : 0; }
 
         // "state" or "Layer.state"; a bare name is on the Base Layer.
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
-        public void Play(string stateName, int layer, float normalizedTime)
-        {
-            mState = stateName.Contains(".") ? stateName : "Base Layer." + stateName;
-            mStateStart = Time.sTime - normalizedTime;
-        }
+        public void Play(string stateName) { mState = stateName.Contains(".") ? stateName : "Base Layer." + stateName; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info = new AnimatorStateInfo();
             info.mFullPathHash = StringToHash(mState);
-            info.mShortNameHash = StringToHash(mState.Substring(mState.IndexOf('.') + 1));
-            info.mNormalizedTime = (float)((Time.sTime - mStateStart) * speed);
             return info;
         }
     }
 
     public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
 
     public class Light : Behaviour
     {
@@ -600,7 +493,6 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public LightType type { get; set; } = LightType.Point;
         public float range { get; set; } = 10f;
-        public LightShadows shadows { get; set; }
     }
 
     public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
@@ -623,10 +515,5 @@ namespace UnityEngine
             fogMode = FogMode.ExponentialSquared;
             ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
         }
-    }
-
-    public class Skybox : Behaviour
-    {
-        public Material material { get; set; }
     }
 }

@@ -9,12 +9,9 @@ namespace UnityEngine
 {
     public static class Debug
     {
-        public static bool isDebugBuild { get { return false; } }
 
         public static void Log(object message) { }
         public static void Log(object message, Object context) { }
-        public static void LogWarning(object message) { }
-        public static void LogWarning(object message, Object context) { }
         public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.Error.WriteLine(exception); }
@@ -31,12 +28,6 @@ namespace UnityEngine
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest) { }
     }
 
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8,
-        Android = 11, LinuxPlayer = 13, LinuxEditor = 16
-    }
-
     public static class Application
     {
         public static string persistentDataPath
@@ -51,10 +42,6 @@ namespace UnityEngine
         // The game runs as on its device, not in the editor.
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static string version { get { return "1.0"; } }
-        public static int targetFrameRate { get; set; } = -1;
 
         public static void OpenURL(string url) { StandIn.OpenedUrls.Add(url); }
         public static void Quit() { StandIn.QuitCalled = true; }
@@ -74,7 +61,6 @@ namespace UnityEngine
     public static class SystemInfo
     {
         public static int systemMemorySize { get { return 4096; } }
-        public static string deviceModel { get { return "Stand-in device"; } }
     }
 
     // No Android here: calls answer what this machine would (the locale's country), a fresh object

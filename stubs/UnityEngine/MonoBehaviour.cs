@@ -88,19 +88,15 @@ namespace UnityEngine
     public static class Time
     {
         internal static double sTime;
-        internal static double sUnscaledTime;
         internal static double sFixedTime;
         internal static double sDeltaTime = 1.0 / 30.0;
-        internal static double sUnscaledDeltaTime = 1.0 / 30.0;
-        internal static double sLevelLoadTime;
         static float sTimeScale = 1f;
 
         internal static void Reset()
         {
-            sTime = sUnscaledTime = sFixedTime = sLevelLoadTime = 0;
+            sTime = sFixedTime = 0;
             sTimeScale = 1f;
             fixedDeltaTime = 0.02f;
-            sUnscaledDeltaTime = StandIn.FrameTime;
             sDeltaTime = StandIn.FrameTime;
         }
 
@@ -109,10 +105,6 @@ namespace UnityEngine
         public static float deltaTime { get { return World.InFixedStep ? fixedDeltaTime : (float)sDeltaTime; } }
         public static float fixedTime { get { return (float)sFixedTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float unscaledTime { get { return (float)sUnscaledTime; } }
-        public static float unscaledDeltaTime { get { return (float)sUnscaledDeltaTime; } }
-        public static float realtimeSinceStartup { get { return (float)sUnscaledTime; } }
-        public static float timeSinceLevelLoad { get { return (float)(sTime - sLevelLoadTime); } }
         public static int frameCount { get { return World.Frame; } }
         public static float timeScale
         {

@@ -296,7 +296,6 @@ namespace UnityEngine
             }
             return null;
         }
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in World.SceneObjects())
@@ -390,7 +389,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return mLocalPosition; } set { mLocalPosition = value; } }
         public Quaternion localRotation { get { return mLocalRotation; } set { mLocalRotation = value.normalized; } }
         public Vector3 localScale { get { return mLocalScale; } set { mLocalScale = value; } }
-        public Vector3 localEulerAngles { get { return mLocalRotation.eulerAngles; } set { mLocalRotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -446,12 +444,6 @@ namespace UnityEngine
         }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z), Space.Self); }
         public void Rotate(float x, float y, float z, Space relativeTo) { Rotate(new Vector3(x, y, z), relativeTo); }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
@@ -510,14 +502,6 @@ namespace UnityEngine
                 t = found;
             }
             return t;
-        }
-        public void SetAsLastSibling()
-        {
-            if (mParent != null)
-            {
-                mParent.mChildren.Remove(this);
-                mParent.mChildren.Add(this);
-            }
         }
     }
 }

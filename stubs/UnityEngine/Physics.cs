@@ -25,31 +25,15 @@ namespace UnityEngine
         }
     }
 
-    public struct ContactPoint
-    {
-        public Vector3 point { get; internal set; }
-        public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
-        public Collider otherCollider { get; internal set; }
-        public float separation { get; internal set; }
-    }
-
     // What one side is told about the other, as in the engine: gameObject and transform are the other
     // side's rigidbody's when it has one, else its collider's.
     public class Collision
     {
         internal Collider mCollider;
-        internal Vector3 mRelativeVelocity;
-        internal ContactPoint[] mContacts;
 
-        public Collider collider { get { return mCollider; } }
         public Rigidbody rigidbody { get { return mCollider.attachedRigidbody; } }
         public Transform transform { get { Rigidbody rb = rigidbody; return rb != null ? rb.transform : mCollider.transform; } }
         public GameObject gameObject { get { Rigidbody rb = rigidbody; return rb != null ? rb.gameObject : mCollider.gameObject; } }
-        public Vector3 relativeVelocity { get { return mRelativeVelocity; } }
-        public ContactPoint[] contacts { get { return mContacts; } }
-        public int contactCount { get { return mContacts.Length; } }
-        public ContactPoint GetContact(int index) { return mContacts[index]; }
     }
 
     public class Rigidbody : Component
@@ -69,7 +53,6 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
@@ -79,8 +62,6 @@ namespace UnityEngine
             if (!isKinematic)
                 velocity += Change(force, mode);
         }
-        public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force), ForceMode.Force); }
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
@@ -147,7 +128,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds { get { return WorldBounds(); } }
         internal virtual Bounds WorldBounds() { return new Bounds(transform.position, Vector3.zero); }
 
         // The world box around a local box.
@@ -229,7 +209,6 @@ namespace UnityEngine
 
         // Height of the surface above the terrain's own position: flat, so 0.
         public float SampleHeight(Vector3 worldPosition) { return 0f; }
-        public Vector3 GetPosition() { return transform.position; }
 
         internal override Bounds WorldBounds()
         {
@@ -244,8 +223,6 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
-        public const int IgnoreRaycastLayer = 1 << 2;
 
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers { get; set; } = true;
@@ -354,8 +331,8 @@ namespace UnityEngine
                 Send(b, "OnTriggerEnter", a);
                 return;
             }
-            Send(a, "OnCollisionEnter", MakeCollision(a, b));
-            Send(b, "OnCollisionEnter", MakeCollision(b, a));
+            Send(a, "OnCollisionEnter", MakeCollision(b));
+            Send(b, "OnCollisionEnter", MakeCollision(a));
         }
 
         // To the collider's object, and to its rigidbody's object when that is another one.
@@ -368,30 +345,10 @@ namespace UnityEngine
                 World.SendMessageTo(rb.gameObject, message, arg);
         }
 
-        static Collision MakeCollision(Collider self, Collider other)
+        static Collision MakeCollision(Collider other)
         {
-            Bounds a = self.WorldBounds(), b = other.WorldBounds();
-            Vector3 lo = Vector3.Max(a.min, b.min), hi = Vector3.Min(a.max, b.max);
-            Vector3 point = (lo + hi) * 0.5f;
-            // The normal points from the other side toward this one, along the shallowest overlap.
-            Vector3 overlap = hi - lo;
-            int axis = 0;
-            for (int i = 1; i < 3; i++)
-                if (overlap[i] < overlap[axis])
-                    axis = i;
-            Vector3 normal = Vector3.zero;
-            normal[axis] = a.center[axis] >= b.center[axis] ? 1 : -1;
-            Rigidbody rs = self.attachedRigidbody, ro = other.attachedRigidbody;
             Collision c = new Collision();
             c.mCollider = other;
-            c.mRelativeVelocity = (ro != null ? ro.velocity : Vector3.zero) - (rs != null ? rs.velocity : Vector3.zero);
-            ContactPoint cp = new ContactPoint();
-            cp.point = point;
-            cp.normal = normal;
-            cp.thisCollider = self;
-            cp.otherCollider = other;
-            cp.separation = -overlap[axis];
-            c.mContacts = new ContactPoint[] { cp };
             return c;
         }
 

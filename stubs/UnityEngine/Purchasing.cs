@@ -68,7 +68,6 @@ namespace UnityEngine.Purchasing
     {
         internal List<Product> mProducts = new List<Product>();
 
-        public Product[] all { get { return mProducts.ToArray(); } }
         public Product WithID(string id) { return mProducts.Find(p => p.definition.id == id); }
     }
 

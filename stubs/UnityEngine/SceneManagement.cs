@@ -11,8 +11,6 @@ namespace UnityEngine.SceneManagement
         internal string mName;
 
         public string name { get { return mName ?? ""; } }
-        public bool isLoaded { get { return !string.IsNullOrEmpty(mName); } }
-        public bool IsValid() { return !string.IsNullOrEmpty(mName); }
     }
 
     public static class SceneManager

@@ -81,11 +81,6 @@ namespace UnityEngine
     {
         static ISocialPlatform sActive = new LocalPlatform();
 
-        public static ISocialPlatform Active
-        {
-            get { return sActive; }
-            set { sActive = value ?? new LocalPlatform(); }
-        }
         public static ILocalUser localUser { get { return sActive.localUser; } }
         public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback) { sActive.LoadUsers(userIDs, callback); }
         public static void ReportScore(long score, string board, Action<bool> callback) { sActive.ReportScore(score, board, callback); }

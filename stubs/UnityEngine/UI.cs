@@ -11,8 +11,6 @@ namespace UnityEngine
 {
     public sealed class RectTransform : Transform
     {
-        internal Vector2 mAnchorMin = new Vector2(0.5f, 0.5f);
-        internal Vector2 mAnchorMax = new Vector2(0.5f, 0.5f);
         internal Vector2 mSizeDelta = new Vector2(100, 100);
         internal Vector2 mPivot = new Vector2(0.5f, 0.5f);
 
@@ -22,59 +20,17 @@ namespace UnityEngine
             RectTransform rt = other as RectTransform;
             if (rt == null)
                 return;
-            mAnchorMin = rt.mAnchorMin;
-            mAnchorMax = rt.mAnchorMax;
             mSizeDelta = rt.mSizeDelta;
             mPivot = rt.mPivot;
         }
 
-        public Vector2 anchorMin { get { return mAnchorMin; } set { mAnchorMin = value; } }
-        public Vector2 anchorMax { get { return mAnchorMax; } set { mAnchorMax = value; } }
         public Vector2 sizeDelta { get { return mSizeDelta; } set { mSizeDelta = value; } }
         public Vector2 pivot { get { return mPivot; } set { mPivot = value; } }
 
-        RectTransform ParentRect { get { return mParent as RectTransform; } }
-
-        // Size: sizeDelta plus the part of the parent's size the anchors stretch over.
-        Vector2 Size
-        {
-            get
-            {
-                RectTransform p = ParentRect;
-                return p == null ? mSizeDelta : mSizeDelta + Vector2.Scale(p.Size, mAnchorMax - mAnchorMin);
-            }
-        }
-
+        // Anchors stay at the parent's centre, so the size is sizeDelta.
         public Rect rect
         {
-            get
-            {
-                Vector2 s = Size;
-                return new Rect(-mPivot.x * s.x, -mPivot.y * s.y, s.x, s.y);
-            }
-        }
-
-        // The anchored position is the pivot's place relative to the anchors' reference point in the parent.
-        Vector2 AnchorReference
-        {
-            get
-            {
-                RectTransform p = ParentRect;
-                if (p == null)
-                    return Vector2.zero;
-                Rect pr = p.rect;
-                return new Vector2(pr.x + pr.width * Mathf.LerpUnclamped(mAnchorMin.x, mAnchorMax.x, mPivot.x),
-                                   pr.y + pr.height * Mathf.LerpUnclamped(mAnchorMin.y, mAnchorMax.y, mPivot.y));
-            }
-        }
-        public Vector2 anchoredPosition
-        {
-            get { return (Vector2)mLocalPosition - AnchorReference; }
-            set
-            {
-                Vector2 p = AnchorReference + value;
-                mLocalPosition = new Vector3(p.x, p.y, mLocalPosition.z);
-            }
+            get { return new Rect(-mPivot.x * mSizeDelta.x, -mPivot.y * mSizeDelta.y, mSizeDelta.x, mSizeDelta.y); }
         }
 
         public void GetLocalCorners(Vector3[] fourCornersArray)
@@ -107,15 +63,9 @@ namespace UnityEngine
         }
     }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
     [RequireComponent(typeof(RectTransform))]
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
-        public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
-        public float scaleFactor { get; set; } = 1f;
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -161,14 +111,12 @@ namespace UnityEngine.UI
     {
         public virtual Color color { get; set; } = Color.white;
         public bool raycastTarget { get; set; } = true;
-        public Material material { get; set; }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         public Canvas canvas { get { return GetComponentInParent<Canvas>(); } }
     }
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Text : MaskableGraphic
@@ -179,7 +127,6 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
         public FontStyle fontStyle { get; set; }
-        public bool supportRichText { get; set; } = true;
 
         // No font is laid out here: about half the font size per character.
         public float preferredWidth
@@ -197,19 +144,9 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-
-        float mFillAmount = 1f;
 
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get; set; }
         public Type type { get; set; }
-        public FillMethod fillMethod { get; set; } = FillMethod.Radial360;
-        public int fillOrigin { get; set; }
-        public bool fillClockwise { get; set; } = true;
-        public bool fillCenter { get; set; } = true;
-        public bool preserveAspect { get; set; }
-        public float fillAmount { get { return mFillAmount; } set { mFillAmount = Mathf.Clamp01(value); } }
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -268,7 +205,6 @@ namespace UnityEngine.UI
         ToggleGroup mGroup;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
-        public Graphic graphic { get; set; }
 
         public ToggleGroup group
         {

@@ -322,7 +322,6 @@ namespace UnityEngine
                 if (!go.mIsAsset && !go.mDestroyed && go.mTransform.mParent == null && !go.mDontDestroy)
                     DestroyNow(go);
             ActiveScene = name;
-            Time.sLevelLoadTime = Time.sTime;
             BeginBuild();
             try
             {
@@ -343,9 +342,7 @@ namespace UnityEngine
             try
             {
                 Frame++;
-                Time.sUnscaledDeltaTime = StandIn.FrameTime;
                 Time.sDeltaTime = StandIn.FrameTime * Time.timeScale;
-                Time.sUnscaledTime += Time.sUnscaledDeltaTime;
                 Time.sTime += Time.sDeltaTime;
                 Input.BeginFrame();
 
